@@ -409,16 +409,16 @@ public class Player{
     if((m_NoDamageTimer&1) == 0){
       float flash = (float)(m_DamageFlash)/(float)(20);
       
-      DrawSystem.DrawModel(0, DrawSystem.ShaderPass.SkinDefault, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.6f, v2, v3, flash), m_Posture.GetMatrixList());
-      DrawSystem.DrawModel(0, DrawSystem.ShaderPass.SkinShadowIndex, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f), m_Posture.GetMatrixList());
+      DrawSystem.DrawModel(0, DrawSystem.ShaderPass.Motion, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.6f, v2, v3, flash), m_Posture.GetMatrixList());
+      DrawSystem.DrawModel(0, DrawSystem.ShaderPass.MotionShadow, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f), m_Posture.GetMatrixList());
 
       matrix = m_Posture.GetMatrix((int)JointID.Arm_l);
       if(m_LWeapon == LWeaponType.Tomahawk){
-        DrawSystem.DrawModel(2, DrawSystem.ShaderPass.Default, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
-        DrawSystem.DrawModel(2, DrawSystem.ShaderPass.ShadowIndex, matrix, 0, 0, null, null, 1.0f);
+        DrawSystem.DrawModel(2, DrawSystem.ShaderPass.MotionParts, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
+        DrawSystem.DrawModel(2, DrawSystem.ShaderPass.MotionPartsShadow, matrix, 0, 0, null, null, 1.0f);
       }else{
-        DrawSystem.DrawModel(1, DrawSystem.ShaderPass.Default, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
-        DrawSystem.DrawModel(1, DrawSystem.ShaderPass.ShadowIndex, matrix, 0, 0, null, null, 1.0f);
+        DrawSystem.DrawModel(1, DrawSystem.ShaderPass.MotionParts, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
+        DrawSystem.DrawModel(1, DrawSystem.ShaderPass.MotionPartsShadow, matrix, 0, 0, null, null, 1.0f);
       }
     }
 
@@ -427,14 +427,14 @@ public class Player{
       Matrix mshield = m_Posture.GetMatrix((int)JointID.Arm_r);
       mshield.Translation += (mshield.Up*0.065f)+(mshield.Backward*0.8175f);
       mshield = rot*mshield;
-      DrawSystem.DrawModel(3, DrawSystem.ShaderPass.Fist, mshield, 0, 0, null, null, 1.0f, new Vector4((float)(m_FistDispTimer), 1.0f, 1.0f, 0.0f));
+      DrawSystem.DrawModel(3, DrawSystem.ShaderPass.Barrier, mshield, 0, 0, null, null, 1.0f, new Vector4((float)(m_FistDispTimer), 1.0f, 1.0f, 0.0f));
     }
 
     if(m_LWeapon == LWeaponType.Hornet && m_LWeaponCount > 0){
       Matrix mH = m_Posture.GetMatrix((int)JointID.Breast);
       Matrix mnew = Matrix.CreateWorld(new Vector3(0.0f, 0.0f, 0.0f), mH.Backward, mH.Down);
       mnew.Translation = mH.Translation + (mH.Backward*0.3421f) + (mH.Down*0.65f);
-      DrawSystem.DrawModel(4, DrawSystem.ShaderPass.Default, mnew, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, 0.0f));
+      DrawSystem.DrawModel(4, DrawSystem.ShaderPass.MotionParts, mnew, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, 0.0f));
     }
   }
 

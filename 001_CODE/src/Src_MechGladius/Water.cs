@@ -100,7 +100,7 @@ namespace XboxMechShooter
             m_Effect.Begin();
 
             m_Effect.Parameters["v4Values"].SetValue(m_Values);
-            m_Effect.Parameters["texNoise"].SetValue(DrawSystem.GetTexture(DrawSystem.ID.ID_SHADER_WATER_NOISE));
+            m_Effect.Parameters["texNoise"].SetValue(DrawSystem.GetTexture((int)Game1.TextureID.Noise));
 
             if (flag == false)
             {

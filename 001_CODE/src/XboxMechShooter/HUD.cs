@@ -80,7 +80,7 @@ namespace XboxMechShooter
                     c = new Color(255, 255, 255, 128);
                     dc = -24;
                 }
-                if (Battle.GetCurrentPlayer().GetOffsetType() == Player.OffsetType.Center) {
+                if (Battle.GetCurrentPlayer().GetOffsetType() == Player.OffsetType.None) {
                     DrawSystem.SpriteRect(22, new Rectangle((int)(pos.X * 640) + 640 - 64, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
                 }
                 else {

@@ -66,7 +66,7 @@ namespace XboxMechShooter
         {
             if (m_Exist == false) return;
 
-            DrawSystem.DrawModel(DrawSystem.DrawModelSort.Alpha, DrawSystem.ShaderPass.ColorMapNoLightLight, m_Matrix, Map.GetEnvTexID(), 1, null, null, 1.0f, new Vector4(1.6f, 1.0f, 1.0f, 0.0f));
+            DrawSystem.DrawModel((int)Game1.ModelID.Hornet, DrawSystem.ShaderPass.Reflect, m_Matrix, (int)Map.GetEnvTexID(), 1, null, null, 1.0f, new Vector4(1.6f, 1.0f, 1.0f, 0.0f));
 
         }
 

@@ -253,20 +253,20 @@ namespace XboxMechShooter
                     if (m_Type == Type.Glare)
                     {
                         DrawSystem360.DrawSystem.DrawModelColor(
-                            (int)DrawSystem360.DrawSystem.ModelNumber.HitBallGlare,
-                            DrawSystem360.DrawSystem.ShaderPass.TextureOnly, world,
+                            (int)Game1.ModelID.Ball,
+                            DrawSystem360.DrawSystem.ShaderPass.GlareTexture, world,
                             0, 0, null, null, 1, new Vector4(1, 1, 1, 0), col);
                     }
                     else
                     {
                         DrawSystem360.DrawSystem.DrawModelColor(
-                            (int)DrawSystem360.DrawSystem.ModelNumber.HitBallGlare,
-                            DrawSystem360.DrawSystem.ShaderPass.OGEnv, world,
+                            (int)Game1.ModelID.Ball,
+                            DrawSystem360.DrawSystem.ShaderPass.Reflect, world,
                             (int)Map.GetEnvTexID(), 0, null, null, 1, new Vector4(1, 1, 1, 0), col);
 
                         DrawSystem360.DrawSystem.DrawModel(
-                            (int)DrawSystem360.DrawSystem.ModelNumber.HitBallGlare,
-                            DrawSystem360.DrawSystem.ShaderPass.Z, world,
+                            (int)Game1.ModelID.Ball,
+                            DrawSystem360.DrawSystem.ShaderPass.Shadow, world,
                             0, 0, null, null, 1, new Vector4(1, 1, 1, 0));
                     }
                 }

@@ -186,17 +186,17 @@ namespace XboxMechShooter
                 {
                     Matrix m_Temp = Matrix.CreateScale(1.0f, m_BodyScale, 1.0f) * m_Matrix;
                     // Body
-                    DrawSystem360.DrawSystem.DrawModel(30, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                    DrawSystem360.DrawSystem.DrawModel(30, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                         m_Temp,
                                                         (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                         new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                     DrawSystem360.DrawSystem.DrawModel(30,
-                                                        DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                                                        DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                         m_Temp,
                                                         0, 0, null, null, -1);
                     if (m_Target[0].m_Exist)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(37, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(37, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp,
                                                             (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
@@ -206,22 +206,22 @@ namespace XboxMechShooter
                 {
                     Matrix m_Temp = Matrix.CreateScale(m_BodyScale) * m_Matrix;
                     // Body
-                    DrawSystem360.DrawSystem.DrawModel(39, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                    DrawSystem360.DrawSystem.DrawModel(39, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                         m_Temp,
                                                         (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                         new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                     DrawSystem360.DrawSystem.DrawModel(39,
-                                                        DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                                                        DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                         m_Temp,
                                                         0, 0, null, null, -1);
                     if (m_Target[0].m_Exist)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(40, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(40, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp,
                                                             (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                         DrawSystem360.DrawSystem.DrawModel(40,
-                                                            DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                                                            DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, -1);
                     }
@@ -560,7 +560,7 @@ namespace XboxMechShooter
             {
                 // Fire
                 int max, wait;
-                if (Battle.m_Difficulty == Enemy.Difficulty.Easy)
+                if (Battle.m_Difficulty == Battle.EnumDifficulty.Normal)
                 {
                     max = 15;
                     wait = 360;
@@ -826,7 +826,7 @@ namespace XboxMechShooter
                 Leg leg = m_Leg[Game1.GetRandomInt(0, m_Leg.Length)];
                 leg.SetFlash();
                 m_ExAttack.Emit(m_Target[0].m_Pos, Vector3.Zero);
-                if (Battle.m_Difficulty == Enemy.Difficulty.Easy)
+                if (Battle.m_Difficulty == Battle.EnumDifficulty.Normal)
                 {
                     m_FireInterval = Game1.GetRandomInt(60, 120);
                 }
@@ -1356,29 +1356,29 @@ namespace XboxMechShooter
                     // Draw
                     if (i == m_Pos.Length - 2)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(32, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(32, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(32, DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                        DrawSystem360.DrawSystem.DrawModel(32, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                         if (m_DrawCore)
                         {
-                            DrawSystem360.DrawSystem.DrawModel(35, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                            DrawSystem360.DrawSystem.DrawModel(35, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                                 m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                                 new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         }
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                         // Fire Effect
                         if (m_AttackBright > 0.01f)
                         {
                             Matrix m_Temp2 = Matrix.CreateRotationZ(m_AttackAngle) * m_Temp;
-                            DrawSystem360.DrawSystem.DrawModel(38, DrawSystem360.DrawSystem.ShaderPass.ColorUVScroll,
+                            DrawSystem360.DrawSystem.DrawModel(38, DrawSystem360.DrawSystem.ShaderPass.LightTex,
                                                                 m_Temp2,
                                                                 0, 0, null, null, 5.0f,
                                                                 new Vector4(m_AttackBright, 1.0f, 1.0f, 0.0f));
@@ -1386,25 +1386,25 @@ namespace XboxMechShooter
                     }
                     else if (i == 0)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(33, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(33, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(33, DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                        DrawSystem360.DrawSystem.DrawModel(33, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                     }
                     else
                     {
-                        DrawSystem360.DrawSystem.DrawModel(31, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(31, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(31, DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                        DrawSystem360.DrawSystem.DrawModel(31, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.Glass,
+                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.OutLine,
+                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                     }

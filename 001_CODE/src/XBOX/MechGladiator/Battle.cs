@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Net;
 using DrawSystem360;
 
@@ -471,7 +469,7 @@ namespace XboxMechShooter
                             // 自分のだけ表示
                             m_MineTimer[i] = GameMath.RoundAngle(m_MineTimer[i] + 0.2f);
                             float per = (float)Math.Sin(m_MineTimer[i]) * 0.4f + 0.6f;
-                            DrawSystem.DrawModelColor(14, DrawSystem.ShaderPass.NoTexture, m0, 0, 0, null, null, 1.0f, new Vector4(1, 1, 1, 0), new Vector3(1, 0.3f, 0.3f) * per);
+                            DrawSystem.DrawModelColor(14, DrawSystem.ShaderPass.MColor, m0, 0, 0, null, null, 1.0f, new Vector4(1, 1, 1, 0), new Vector3(1, 0.3f, 0.3f) * per);
                         }
                     }
                 }

@@ -231,20 +231,20 @@ namespace XboxMechShooter
         {
             if (m_Exist == false) { return; }
 
-            DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.Spider, DrawSystem.ShaderPass.DistortMask, m_Matrix, (int)Map.GetEnvTexID(), 0, null, null, -1.0f, new Vector4(m_Reflect, 1.0f, 1.0f, m_Bright));
-            DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.Spider, DrawSystem.ShaderPass.PreSet, m_Matrix, 0, 0, null, null, -1.0f);
+            DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00, DrawSystem.ShaderPass.Reflect, m_Matrix, (int)Map.GetEnvTexID(), 0, null, null, -1.0f, new Vector4(m_Reflect, 1.0f, 1.0f, m_Bright));
+            DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00, DrawSystem.ShaderPass.Shadow, m_Matrix, 0, 0, null, null, -1.0f);
     
             //Core
             if (m_CoreBright > 0.01f)
             {
-                DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderCore0, DrawSystem.ShaderPass.OpacityAdd, m_Matrix, (int)TextureManager.TextureType.Noise0, 0, null, null, -1.0f, new Vector4((((float)Math.Sin(m_CoreBrightAng) * 0.25f) + 0.5f) * m_CoreBright, 1.0f, 1.0f, 0.0f));
+                DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Core, DrawSystem.ShaderPass.GlareTexture, m_Matrix, (int)Game1.TextureID.Noise, 0, null, null, -1.0f, new Vector4((((float)Math.Sin(m_CoreBrightAng) * 0.25f) + 0.5f) * m_CoreBright, 1.0f, 1.0f, 0.0f));
             }
 
             
             //Barrier
             if (m_BarrierVal > 0.01f)
             {
-                DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderCore1, DrawSystem.ShaderPass.DistortNormal, m_Matrix, (int)TextureManager.TextureType.Noise1, 0, null, null, -1.0f, new Vector4(m_BarrierVal * 0.15f, m_BarrierAng, 1.0f, 0.0f));
+                DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Barrier, DrawSystem.ShaderPass.Barrier, m_Matrix, (int)Game1.TextureID.Noise2, 0, null, null, -1.0f, new Vector4(m_BarrierVal * 0.15f, m_BarrierAng, 1.0f, 0.0f));
             }
 
             if (m_LegExist == true)
@@ -261,8 +261,8 @@ namespace XboxMechShooter
                         matrix.M31 *= m_LegScale[i];
                         matrix.M32 *= m_LegScale[i];
                         matrix.M33 *= m_LegScale[i];
-                        DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderLeg0, DrawSystem.ShaderPass.DistortMask, matrix, (int)Map.GetEnvTexID(), 0, null, null, -1.0f, new Vector4(m_Reflect, 1.0f, 1.0f, m_Bright));
-                        DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderLeg0, DrawSystem.ShaderPass.PreSet, matrix, 0, 0, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Leg, DrawSystem.ShaderPass.Reflect, matrix, (int)Map.GetEnvTexID(), 0, null, null, -1.0f, new Vector4(m_Reflect, 1.0f, 1.0f, m_Bright));
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Leg, DrawSystem.ShaderPass.Shadow, matrix, 0, 0, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
                     }
                     if (m_FootScale[i] > 0.0f)
                     {
@@ -270,8 +270,8 @@ namespace XboxMechShooter
                         matrix.M31 *= m_FootScale[i];
                         matrix.M32 *= m_FootScale[i];
                         matrix.M33 *= m_FootScale[i];
-                        DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderLeg1, DrawSystem.ShaderPass.DistortMask, matrix, (int)Map.GetEnvTexID(), 0, null, null, -1.0f, new Vector4(m_Reflect, 1.0f, 1.0f, m_Bright));
-                        DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderLeg1, DrawSystem.ShaderPass.PreSet, matrix, 0, 0, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Foot, DrawSystem.ShaderPass.Reflect, matrix, (int)Map.GetEnvTexID(), 0, null, null, -1.0f, new Vector4(m_Reflect, 1.0f, 1.0f, m_Bright));
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Foot, DrawSystem.ShaderPass.Shadow, matrix, 0, 0, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
                     }
                 }
             }
@@ -576,7 +576,7 @@ namespace XboxMechShooter
             m_Rotation = GameMath.RoundAngle(m_Rotation + m_RotationSpeed);
             m_ModeTimer++;
             int span;
-            if (Battle.m_Difficulty == Battle.EnumDifficulty.Easy)
+            if (Battle.m_Difficulty == Battle.EnumDifficulty.Normal)
             {
                 if (m_ModeTimer % 5 == 0)
                 {
@@ -1176,7 +1176,7 @@ namespace XboxMechShooter
             m_Target[1].m_LifeMax = m_ChildLife;
             m_Target[1].m_Pos = pos + new Vector3(0.0f, 2.0f, 0.0f);
 
-            if (Battle.m_Difficulty == Battle.EnumDifficulty.Easy)
+            if (Battle.m_Difficulty == Battle.EnumDifficulty.Normal)
             {
                 m_ChildShotTimer = Game1.GetRandomInt(120, 180);
             }
@@ -1261,14 +1261,14 @@ namespace XboxMechShooter
                 Matrix matrix = Matrix.CreateRotationY(m_ChildDir);
                 matrix.Translation = m_ChildPos;
                 matrix.M42 += 2.0f;
-                DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderChild0, DrawSystem.ShaderPass.DistortMask, matrix, (int)Map.GetEnvTexID(), 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
-                DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderChild0, DrawSystem.ShaderPass.PreSet, matrix, 0, 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
+                DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Child, DrawSystem.ShaderPass.Reflect, matrix, (int)Map.GetEnvTexID(), 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
+                DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Child, DrawSystem.ShaderPass.Shadow, matrix, 0, 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
 
                 for (int i = 0; i < m_ChildFootPos.Length; i++)
                 {
                     Matrix mPos = Matrix.CreateTranslation(m_ChildFootPos[i]);
-                    DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderChild1, DrawSystem.ShaderPass.DistortMask, mPos, (int)Map.GetEnvTexID(), 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
-                    DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderChild1, DrawSystem.ShaderPass.PreSet, mPos, 0, 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00ChildLeg, DrawSystem.ShaderPass.Reflect, mPos, (int)Map.GetEnvTexID(), 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00ChildLeg, DrawSystem.ShaderPass.Shadow, mPos, 0, 0, null, null, 2.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f));
                 }
             }
         }
@@ -1379,8 +1379,8 @@ namespace XboxMechShooter
             {
                 if (m_Monolith[i].m_Exist == true)
                 {
-                    DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderMonolith, DrawSystem.ShaderPass.DistortMask, m_Monolith[i].m_Matrix, (int)Map.GetEnvTexID(), 0, null, null, 2.0f, new Vector4(1.5f, 1.0f, 1.0f, 0.0f));
-                    DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderMonolith, DrawSystem.ShaderPass.PreSet, m_Monolith[i].m_Matrix, 0, 0, null, null, 2.0f);
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Monolith, DrawSystem.ShaderPass.Reflect, m_Monolith[i].m_Matrix, (int)Map.GetEnvTexID(), 0, null, null, 2.0f, new Vector4(1.5f, 1.0f, 1.0f, 0.0f));
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Monolith, DrawSystem.ShaderPass.Shadow, m_Monolith[i].m_Matrix, 0, 0, null, null, 2.0f);
                 }
             }
         }
@@ -1444,7 +1444,7 @@ namespace XboxMechShooter
                 {
                     m_Bomb[i] = new RigidBody();
                     m_Bomb[i].Initialize(cp, link, mat, spd, 0.07f, null, null);
-                    if (Battle.m_Difficulty == Battle.EnumDifficulty.Easy)
+                    if (Battle.m_Difficulty == Battle.EnumDifficulty.Normal)
                     {
                         m_BombTimer[i] = Game1.GetRandomInt(120, 240);
                     }
@@ -1505,8 +1505,8 @@ namespace XboxMechShooter
                     forward.Normalize();
                     Matrix mtx = Matrix.CreateWorld(new Vector3(0.0f, 0.0f, 0.0f), up, forward);
                     mtx.Translation = center;
-                    DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderBomb, DrawSystem.ShaderPass.DistortMask, mtx, (int)Map.GetEnvTexID(), 0, null, null, 1.0f, new Vector4(1.5f, 1.0f, 1.0f, 0.0f));
-                    DrawSystem360.DrawSystem.DrawModel(ModelManager.ModelType.SpiderBomb, DrawSystem.ShaderPass.PreSet, mtx, 0, 0, null, null, 1.0f);
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Bomb, DrawSystem.ShaderPass.Reflect, mtx, (int)Map.GetEnvTexID(), 0, null, null, 1.0f, new Vector4(1.5f, 1.0f, 1.0f, 0.0f));
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss00Bomb, DrawSystem.ShaderPass.Shadow, mtx, 0, 0, null, null, 1.0f);
                 }
             }
         }

@@ -5,10 +5,8 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.Media;
-using ContentExReader;
-using Sound;
-using DrawSystem;
+using ContentExReader360;
+using DrawSystem360;
 
 namespace XboxMechShooter
 {

@@ -165,24 +165,24 @@ namespace XboxMechShooter
 				Matrix mtx = m_Matrix;
 				mtx.Translation = m_WingRPos;
 				DrawSystem.DrawModelColor( 42,
-					DrawSystem.ShaderPass.ColorTexture3DModel, mtx, 0, 0,
+					DrawSystem.ShaderPass.MColor, mtx, 0, 0,
 					null, null, -1.0f,
 					new Vector4(1, 1, 1, m_DeathBright), color );
 				mtx.Translation = m_WingLPos;
 				DrawSystem.DrawModelColor( 42,
-					DrawSystem.ShaderPass.ColorTexture3DModel, mtx, 0, 0,
+					DrawSystem.ShaderPass.MColor, mtx, 0, 0,
 					null, null, -1.0f,
 					new Vector4(1, 1, 1, m_DeathBright), color );
 
 				DrawSystem.DrawModelColor( 41,
-					DrawSystem.ShaderPass.ColorTexture3DModel,
+					DrawSystem.ShaderPass.MColor,
 					m_Matrix, 0, 0, null, null,
 					-1.0f,
 					new Vector4(1, 1, 1, m_DeathBright),
 					color );
 
 				DrawSystem.DrawModelColor( 43,
-					DrawSystem.ShaderPass.ColorTexture3DModel,
+					DrawSystem.ShaderPass.MColor,
 					m_Matrix, 0, 0, null, null,
 					-1.0f,
 					new Vector4(1, 1, 1, m_DeathBright ),
@@ -1053,11 +1053,11 @@ namespace XboxMechShooter
 				mtx.Translation = m_BatteryPos;
 
 				DrawSystem.DrawModelColor( 45,
-					DrawSystem.ShaderPass.ColorTexture3DModelLumi, mtx, 0, 0,
+					DrawSystem.ShaderPass.Glare, mtx, 0, 0,
 					null, null, 2.0f,
 					new Vector4( 1, 1, 1, 0 ), color );
 				DrawSystem.DrawModelColor( 46,
-					DrawSystem.ShaderPass.ColorTexture3DModelLumi, mtx, 0, 0,
+					DrawSystem.ShaderPass.Glare, mtx, 0, 0,
 					null, null, 2.0f,
 					new Vector4( 1, 1, 1, 0 ), color2 );
 
@@ -1065,7 +1065,7 @@ namespace XboxMechShooter
 				mtx.Translation = m_BatteryPos;
 
 				DrawSystem.DrawModelColor( 47,
-					DrawSystem.ShaderPass.ColorAllModelLumi, mtx, 0, 0,
+					DrawSystem.ShaderPass.Barrier, mtx, 0, 0,
 					null, null, 2.0f,
 					new Vector4( 1, 1, 1, 0 ), new Vector3( 0.25f, 0.25f, 0.05f ) );
 			}
@@ -1169,7 +1169,7 @@ namespace XboxMechShooter
 			mtx.Translation += mtx.Backward * 5.0f;
 
 			DrawSystem.DrawModelColor( 44,
-				DrawSystem.ShaderPass.ColorTexture3DModelLumi, mtx, 0, 0,
+				DrawSystem.ShaderPass.Glare, mtx, 0, 0,
 				null, null, -1.0f,
 				new Vector4( 1, 1, 1, m_ReflectTimer / 20.0f ), color );
 		}

@@ -539,6 +539,7 @@ namespace XboxMechShooter
 
             m_Watch0.Start();
 
+            DrawSystem.Update();
             Menu.Update();
             Menu.Render();
 

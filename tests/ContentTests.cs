@@ -1,0 +1,86 @@
+using ContentExReader360;
+using DrawSystem360;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Xunit;
+
+namespace XboxMechShooter.Tests
+{
+    public class ContentTests
+    {
+        static ContentManager GameContent()
+        {
+            ContentManager content = new ContentManager(null);
+            content.RootDirectory = "Content";
+            return content;
+        }
+
+        [Fact]
+        public void BonesAndMotionsAreReadByTheProjectsReaders()
+        {
+            ContentManager content = GameContent();
+            BoneData robo = content.Load<BoneData>("Motion\\robo");
+            MotionData run = content.Load<MotionData>("Motion\\run");
+
+            Assert.Equal(20, robo.Length);
+            Assert.Equal("Waist", robo.Bones[0].Name);
+            Assert.Equal(19, robo.Bones[19].Index);
+            // Waist -> Breast -> S_hatch_l; Breast's sibling is the left leg.
+            Assert.Equal(1, robo.Bones[0].Child);
+            Assert.Equal(-1, robo.Bones[0].Sibling);
+            Assert.Equal(12, robo.Bones[1].Sibling);
+            Assert.Equal(Quaternion.Identity, robo.Bones[5].Rotation);
+
+            Assert.Equal(20, run.NumBone);
+            Assert.True(run.NumKeyframe >= 2);
+            Assert.Equal(run.NumKeyframe, run.Keyframes.Length);
+            Assert.True(run.Keyframes[1].Frame > run.Keyframes[0].Frame);
+            Assert.Equal(20, run.Keyframes[1].Transform.Length);
+            Assert.Same(run, content.Load<MotionData>("Motion\\run"));
+        }
+
+        [Fact]
+        public void PostureKeepsTheBlankPoseAndTurnsARotatedBone()
+        {
+            ContentManager content = GameContent();
+            BoneData robo = content.Load<BoneData>("Motion\\robo");
+            Posture posture = new Posture();
+            posture.Initialize(robo);
+            posture.CalcMotion(10.0f, content.Load<MotionData>("Motion\\run"));
+            posture.CalcMatrix(0, Matrix.Identity);
+            Assert.Equal(Matrix.Identity, posture.GetMatrix(7));
+
+            // One record whose second keyframe turns the breast (bone 1) a quarter turn about Y.
+            MotionData turn = new MotionData();
+            turn.NumBone = 20;
+            turn.NumKeyframe = 2;
+            turn.Length = 10;
+            turn.Keyframes = new Keyframe[2];
+            for (int k = 0; k < 2; k++)
+            {
+                turn.Keyframes[k] = new Keyframe();
+                turn.Keyframes[k].Frame = k * 10;
+                turn.Keyframes[k].Transform = new KeyTransform[20];
+                for (int b = 0; b < 20; b++)
+                {
+                    turn.Keyframes[k].Transform[b] = new KeyTransform();
+                    turn.Keyframes[k].Transform[b].Rotation = Quaternion.Identity;
+                }
+            }
+            turn.Keyframes[1].Transform[1].Rotation = Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver2);
+
+            posture.CalcMotion(10.0f, turn);
+            posture.CalcMatrix(0, Matrix.Identity);
+            Matrix breast = posture.GetMatrix(1);
+            Assert.Equal(-1.0f, breast.Forward.X, 4);
+            // The child bones follow their parent; the waist and legs do not move.
+            Assert.Equal(-1.0f, posture.GetMatrix(7).Forward.X, 4);
+            Assert.Equal(Matrix.Identity, posture.GetMatrix(0));
+            Assert.Equal(Matrix.Identity, posture.GetMatrix(13));
+
+            posture.CalcMotion(5.0f, turn);
+            posture.CalcMatrix(0, Matrix.Identity);
+            Assert.Equal(-0.7071f, posture.GetMatrix(1).Forward.X, 3);
+        }
+    }
+}
