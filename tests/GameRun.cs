@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
 // The game is full of static state: tests run one at a time.
@@ -27,6 +29,31 @@ namespace XboxMechShooter.Tests
                 Console.SetIn(oldIn);
             }
             return trace.ToString();
+        }
+
+        // The full (paid) version, begun behind the trial check, with its storage in a fresh folder
+        // that holds the given progress (none when null).
+        public static string RunFull(string padScript, bool[] cleared, out string storage)
+        {
+            storage = Path.Combine(Path.GetTempPath(), "MechTests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storage);
+            if (cleared != null)
+            {
+                Directory.CreateDirectory(Path.Combine(storage, "MechGladiator"));
+                Menu.GameDataSt data = new Menu.GameDataSt();
+                data.Cleared = cleared;
+                using (FileStream stream = File.Create(Path.Combine(storage, "MechGladiator", "game.sav")))
+                    new XmlSerializer(typeof(Menu.GameDataSt)).Serialize(stream, data);
+            }
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                return Run(padScript);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
         }
     }
 }

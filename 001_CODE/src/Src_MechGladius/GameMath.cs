@@ -525,10 +525,7 @@ namespace XboxMechShooter
             if ((leng0 >= 0.0f) && (leng1 <= 0.0f))
             {
                 //交点が見つかった
-                Vector3 vec2 = vec;
-                vec2.Normalize();
-
-                Vector3 point = lpos0 + vec2 * leng0 / (leng0 - leng1);
+                Vector3 point = lpos0 + vec * leng0 / (leng0 - leng1);
 
                 Vector3 vec0 = point - tpos0;
 

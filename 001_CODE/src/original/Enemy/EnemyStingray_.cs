@@ -938,7 +938,7 @@ namespace XboxMechShooter
 							else
 							{
 								float angle = (float)Math.Atan2( tmp.X, tmp.Z );
-								m_Dir = GameMath.CloseAngle( m_BatteryDir,
+								m_BatteryMoveDir = GameMath.CloseAngle( m_BatteryMoveDir,
 									angle, 0.02f );
 
 								tmp.Y = 0.0f;
