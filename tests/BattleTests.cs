@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Xunit;
@@ -59,6 +60,7 @@ namespace XboxMechShooter.Tests
         [Fact]
         public void Stage1IsClearedByFiringAtTheBossAndReturnsToLevelSelect()
         {
+            string storage = GameRun.NewStorage(null);
             string[] trace = Lines(GameRun.Run(ToStage1Go + Strafe(2400)));
             int hit = FirstFrame(trace, "sound bs1_damage");
             int clear = FirstFrame(trace, "sound clear");
@@ -66,6 +68,8 @@ namespace XboxMechShooter.Tests
             Assert.Equal(clear, FirstFrame(trace, "UI\\clear"));
             Assert.DoesNotContain(trace, l => l.Contains("sound gameover"));
             Assert.Contains(trace.Skip(Array.FindIndex(trace, l => l.Contains("UI\\clear"))), l => l.Contains("UI\\level1_image"));
+            // The trial version saves nothing.
+            Assert.False(File.Exists(GameRun.SaveFile(storage)));
         }
 
         [Fact]
@@ -96,12 +100,12 @@ namespace XboxMechShooter.Tests
         public void Stages2And3RunTheirIntroFightAndEndInGameOver()
         {
             bool[] cleared = { true, true, false, false, false, false };
-            string storage;
-            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n2000: RT\n", cleared, out storage));
+            GameRun.NewStorage(cleared);
+            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n2000: RT\n"));
             Assert.True(FirstFrame(stage2, "sound Stage2") > FirstFrame(stage2, "sound bs2_intro"));
             Assert.True(FirstFrame(stage2, "sound gameover") > FirstFrame(stage2, "UI\\go@"));
 
-            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n3000: RT\n", cleared, out storage));
+            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n3000: RT\n"));
             Assert.True(FirstFrame(stage3, "sound Stage3") > FirstFrame(stage3, "sound bs3_intro"));
             Assert.True(FirstFrame(stage3, "sound gameover") > FirstFrame(stage3, "UI\\go@"));
         }

@@ -14,11 +14,35 @@ namespace XboxMechShooter.Tests
     {
         public static string Run(string padScript)
         {
+            return Run(new StringReader(padScript));
+        }
+
+        // A pad script whose line "!" calls the given action as that frame is read (and holds nothing).
+        public static string Run(string padScript, Action bang)
+        {
+            return Run(new HookedPad(padScript, bang));
+        }
+
+        class HookedPad : StringReader
+        {
+            Action m_Bang;
+            public HookedPad(string padScript, Action bang) : base(padScript) { m_Bang = bang; }
+            public override string ReadLine()
+            {
+                string line = base.ReadLine();
+                if (line != "!") return line;
+                m_Bang();
+                return "";
+            }
+        }
+
+        static string Run(TextReader padScript)
+        {
             TextWriter oldOut = Console.Out;
             TextReader oldIn = Console.In;
             StringWriter trace = new StringWriter();
             Console.SetOut(trace);
-            Console.SetIn(new StringReader(padScript));
+            Console.SetIn(padScript);
             try
             {
                 typeof(Game1).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
@@ -31,24 +55,34 @@ namespace XboxMechShooter.Tests
             return trace.ToString();
         }
 
-        // The full (paid) version, begun behind the trial check, with its storage in a fresh folder
-        // that holds the given progress (none when null).
-        public static string RunFull(string padScript, bool[] cleared, out string storage)
+        // A fresh storage folder for the game's containers, holding the given progress (none when null).
+        public static string NewStorage(bool[] cleared)
         {
-            storage = Path.Combine(Path.GetTempPath(), "MechTests", Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storage);
+            string storage = Path.Combine(Path.GetTempPath(), "MechTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(storage, "MechGladiator"));
             if (cleared != null)
             {
-                Directory.CreateDirectory(Path.Combine(storage, "MechGladiator"));
                 Menu.GameDataSt data = new Menu.GameDataSt();
                 data.Cleared = cleared;
-                using (FileStream stream = File.Create(Path.Combine(storage, "MechGladiator", "game.sav")))
+                using (FileStream stream = File.Create(SaveFile(storage)))
                     new XmlSerializer(typeof(Menu.GameDataSt)).Serialize(stream, data);
             }
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", storage);
+            return storage;
+        }
+
+        public static string SaveFile(string storage)
+        {
+            return Path.Combine(storage, "MechGladiator", "game.sav");
+        }
+
+        // The full (paid) version, begun behind the trial check.
+        public static string RunFull(string padScript, Action bang = null)
+        {
             Guide.SimulateTrialMode = false;
             try
             {
-                return Run(padScript);
+                return Run(padScript, bang);
             }
             finally
             {
