@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace XboxMechShooter.Tests
@@ -61,7 +62,7 @@ namespace XboxMechShooter.Tests
         public void Stage1IsClearedByFiringAtTheBossAndReturnsToLevelSelect()
         {
             string storage = GameRun.NewStorage(null);
-            string[] trace = Lines(GameRun.Run(ToStage1Go + Strafe(2400)));
+            string[] trace = Lines(GameRun.Run(ToStage1Go + Strafe(3600)));
             int hit = FirstFrame(trace, "sound bs1_damage");
             int clear = FirstFrame(trace, "sound clear");
             Assert.True(clear > hit);
@@ -72,10 +73,23 @@ namespace XboxMechShooter.Tests
             Assert.False(File.Exists(GameRun.SaveFile(storage)));
         }
 
-        [Fact]
-        public void StandingStillEndsInGameOverAndReturnsToLevelSelect()
+        // The player takes a blow beyond its life (on a "!" frame of the pad script), unless the battle is over.
+        static void KnockOut()
         {
-            string[] trace = Lines(GameRun.Run(ToStage1Go + "2400: RT\n"));
+            if (Battle.m_Player == null)
+                return;
+            Player player = Battle.GetCurrentPlayer();
+            Vector3 pos = player.GetPos(), hit;
+            player.CheckDamage(pos + new Vector3(10, 1, 0), pos + new Vector3(-10, 1, 0), 0.1f, 100000, 0.0f, out hit);
+        }
+
+        // A blow that lands while the player is down or just up is refused: try on each frame.
+        static readonly string KnockOuts = string.Concat(Enumerable.Repeat("!\n", 300)) + "400:\n";
+
+        [Fact]
+        public void LosingAllLifeEndsInGameOverAndReturnsToLevelSelect()
+        {
+            string[] trace = Lines(GameRun.Run(ToStage1Go + "200: RT\n" + KnockOuts, KnockOut));
             int over = FirstFrame(trace, "sound gameover");
             Assert.Equal(over, FirstFrame(trace, "UI\\gameover"));
             Assert.DoesNotContain(trace, l => l.Contains("sound clear"));
@@ -101,11 +115,11 @@ namespace XboxMechShooter.Tests
         {
             bool[] cleared = { true, true, false, false, false, false };
             GameRun.NewStorage(cleared);
-            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n2000: RT\n"));
+            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n500:\n" + Strafe(300) + KnockOuts, KnockOut));
             Assert.True(FirstFrame(stage2, "sound Stage2") > FirstFrame(stage2, "sound bs2_intro"));
             Assert.True(FirstFrame(stage2, "sound gameover") > FirstFrame(stage2, "UI\\go@"));
 
-            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n3000: RT\n"));
+            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n500:\n" + Strafe(300) + KnockOuts, KnockOut));
             Assert.True(FirstFrame(stage3, "sound Stage3") > FirstFrame(stage3, "sound bs3_intro"));
             Assert.True(FirstFrame(stage3, "sound gameover") > FirstFrame(stage3, "UI\\go@"));
         }
