@@ -10,7 +10,7 @@ namespace Microsoft.Xna.Framework.Audio
 	public class AudioEngine
 	{
 		public AudioEngine(string settingsFile) { Open(settingsFile); }
-		public AudioCategory GetCategory(string name) { return new AudioCategory(name); }
+		public AudioCategory GetCategory(string name) { return new AudioCategory(1.0f); }
 		public void Update() { }
 
 		// XACT files are opened by path beside the program, '\' read as '/'.
@@ -42,9 +42,8 @@ namespace Microsoft.Xna.Framework.Audio
 
 	public struct AudioCategory
 	{
-		string m_Name;
 		float m_Volume;
-		internal AudioCategory(string name) { m_Name = name; m_Volume = 1.0f; }
+		internal AudioCategory(float volume) { m_Volume = volume; }
 		public void SetVolume(float volume) { m_Volume = volume; }
 		public void Stop(AudioStopOptions options) { }
 	}
