@@ -40,7 +40,7 @@ namespace XboxMechShooter.Tests
         }
 
         [Fact]
-        public void PostureKeepsTheBlankPoseAndTurnsARotatedBone()
+        public void PostureHoldsTheRobotsSkeletonAndTurnsARotatedBone()
         {
             ContentManager content = GameContent();
             BoneData robo = content.Load<BoneData>("Motion\\robo");
@@ -48,9 +48,16 @@ namespace XboxMechShooter.Tests
             posture.Initialize(robo);
             posture.CalcMotion(10.0f, content.Load<MotionData>("Motion\\run"));
             posture.CalcMatrix(0, Matrix.Identity);
-            Assert.Equal(Matrix.Identity, posture.GetMatrix(7));
+            // The breast's Up is the robot's front (+Z), as Player.MotionControl takes it; the right arm
+            // (bone 11) sits at the right shoulder and points its Backward to the front, where shots go.
+            Assert.Equal(1.0f, posture.GetMatrix(1).Up.Z, 4);
+            Assert.Equal(-0.713f, posture.GetMatrix(11).Translation.X, 3);
+            Assert.Equal(1.769f, posture.GetMatrix(11).Translation.Y, 3);
+            Assert.Equal(1.0f, posture.GetMatrix(11).Backward.Z, 4);
+            Matrix waist = posture.GetMatrix(0);
+            Matrix leg = posture.GetMatrix(13);
 
-            // One record whose second keyframe turns the breast (bone 1) a quarter turn about Y.
+            // One record whose second keyframe turns the breast (bone 1) a quarter turn about its Z, as aiming does.
             MotionData turn = new MotionData();
             turn.NumBone = 20;
             turn.NumKeyframe = 2;
@@ -67,20 +74,19 @@ namespace XboxMechShooter.Tests
                     turn.Keyframes[k].Transform[b].Rotation = Quaternion.Identity;
                 }
             }
-            turn.Keyframes[1].Transform[1].Rotation = Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver2);
+            turn.Keyframes[1].Transform[1].Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, MathHelper.PiOver2);
 
             posture.CalcMotion(10.0f, turn);
             posture.CalcMatrix(0, Matrix.Identity);
-            Matrix breast = posture.GetMatrix(1);
-            Assert.Equal(-1.0f, breast.Forward.X, 4);
+            Assert.Equal(-1.0f, posture.GetMatrix(1).Up.X, 4);
             // The child bones follow their parent; the waist and legs do not move.
-            Assert.Equal(-1.0f, posture.GetMatrix(7).Forward.X, 4);
-            Assert.Equal(Matrix.Identity, posture.GetMatrix(0));
-            Assert.Equal(Matrix.Identity, posture.GetMatrix(13));
+            Assert.Equal(-1.0f, posture.GetMatrix(11).Backward.X, 4);
+            Assert.Equal(waist, posture.GetMatrix(0));
+            Assert.Equal(leg, posture.GetMatrix(13));
 
             posture.CalcMotion(5.0f, turn);
             posture.CalcMatrix(0, Matrix.Identity);
-            Assert.Equal(-0.7071f, posture.GetMatrix(1).Forward.X, 3);
+            Assert.Equal(-0.7071f, posture.GetMatrix(1).Up.X, 3);
         }
     }
 }

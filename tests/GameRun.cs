@@ -17,7 +17,7 @@ namespace XboxMechShooter.Tests
             return Run(new StringReader(padScript));
         }
 
-        // A pad script whose line "!" calls the given action as that frame is read (and holds nothing).
+        // A pad script whose line "!" calls the given action as that frame is read (and holds what follows the "!").
         public static string Run(string padScript, Action bang)
         {
             return Run(new HookedPad(padScript, bang));
@@ -30,9 +30,9 @@ namespace XboxMechShooter.Tests
             public override string ReadLine()
             {
                 string line = base.ReadLine();
-                if (line != "!") return line;
+                if (line == null || !line.StartsWith("!")) return line;
                 m_Bang();
-                return "";
+                return line.Substring(1);
             }
         }
 

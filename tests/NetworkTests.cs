@@ -18,6 +18,8 @@ namespace XboxMechShooter.Tests
         int m_Games;
         int m_PlayingFrames;
         List<int> m_PacketTypes = new List<int>();
+        List<Vector3> m_StateVectors = new List<Vector3>();
+        int m_FirePackets;
 
         // Called on each "!" frame of the host's pad script.
         void Peer()
@@ -36,7 +38,21 @@ namespace XboxMechShooter.Tests
             PacketReader reader = new PacketReader(256);
             NetworkGamer sender;
             while (me.ReceiveData(reader, out sender) > 0)
+            {
                 m_PacketTypes.Add(reader.ReadInt32());
+                if (m_PacketTypes.Last() != 1)
+                    continue;
+                // Player state: battle time, position, dir, motion, frame, life, body rotation, 4 bytes, then the fire data.
+                reader.ReadInt32();
+                m_StateVectors.Add(reader.ReadVector3());
+                reader.ReadSingle(); reader.ReadInt32(); reader.ReadSingle(); reader.ReadInt32(); reader.ReadSingle(); reader.ReadInt32();
+                if (reader.ReadInt32() == 0)
+                    continue;
+                m_FirePackets++;
+                m_StateVectors.Add(reader.ReadVector3());
+                reader.ReadVector3();
+                m_StateVectors.Add(reader.ReadVector3());
+            }
 
             PacketWriter writer = new PacketWriter();
             writer.Write(0);    // my colour
@@ -49,7 +65,7 @@ namespace XboxMechShooter.Tests
                 m_PlayingFrames = 0;
                 return;
             }
-            if (m_PlayingFrames++ != 10)
+            if (m_PlayingFrames++ != 100)
                 return;
             m_Games++;
             if (m_Games == 2)
@@ -84,7 +100,7 @@ namespace XboxMechShooter.Tests
         {
             GameRun.NewStorage(null);
             Environment.SetEnvironmentVariable("XNA_SYSTEMLINK_DIR", Path.Combine(Path.GetTempPath(), "MechTests", Guid.NewGuid().ToString("N")));
-            string pad = "45:\nA\n90:\nDown\n5:\nA\n40:\nA\n40:\n" + Frames("!", 20) + "A\n" + Frames("!", 500) + "A\n" + Frames("!", 100) + "A\n30:\n";
+            string pad = "45:\nA\n90:\nDown\n5:\nA\n40:\nA\n40:\n" + Frames("!", 20) + "A\n" + Frames("! RT", 500) + "A\n" + Frames("!", 200) + "A\n30:\n";
             string[] trace;
             try
             {
@@ -103,6 +119,9 @@ namespace XboxMechShooter.Tests
             Assert.Contains(trace.Skip(win), l => l.Contains("UI\\menu_1@546,288 UI\\menu_0@706,288 " + user + "@172,204 " + user + "@732,204"));
             Assert.Contains(0, m_PacketTypes);
             Assert.Contains(1, m_PacketTypes);
+            // The host held RT: its shots leave from a real point in a real direction.
+            Assert.True(m_FirePackets > 0);
+            Assert.All(m_StateVectors, v => Assert.True(float.IsFinite(v.X + v.Y + v.Z)));
             // The peer left the second battle: the network error screen, then A back to the VS menu.
             int error = Array.FindIndex(trace, win, l => l.Contains("UI\\menu_network_err"));
             Assert.True(error > win);
