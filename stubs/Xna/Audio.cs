@@ -10,7 +10,7 @@ namespace Microsoft.Xna.Framework.Audio
 	public class AudioEngine
 	{
 		public AudioEngine(string settingsFile) { Open(settingsFile); }
-		public AudioCategory GetCategory(string name) { return new AudioCategory(1.0f); }
+		public AudioCategory GetCategory(string name) { return new AudioCategory(); }
 		public void Update() { }
 
 		// XACT files are opened by path beside the program, '\' read as '/'.
@@ -42,9 +42,7 @@ namespace Microsoft.Xna.Framework.Audio
 
 	public struct AudioCategory
 	{
-		float m_Volume;
-		internal AudioCategory(float volume) { m_Volume = volume; }
-		public void SetVolume(float volume) { m_Volume = volume; }
+		public void SetVolume(float volume) { }
 		public void Stop(AudioStopOptions options) { }
 	}
 
