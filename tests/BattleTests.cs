@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -22,15 +21,6 @@ namespace XboxMechShooter.Tests
         {
             string line = trace.First(l => l.Contains(text));
             return int.Parse(line.Substring(6, line.IndexOf(':') - 6));
-        }
-
-        // Strafes left and right with the trigger held: the player locks on by itself.
-        static string Strafe(int frames)
-        {
-            StringBuilder pad = new StringBuilder();
-            for (int i = 0; i < frames / 60; i++)
-                pad.Append(i % 2 == 0 ? "60: LS=1,0 RT\n" : "60: LS=-1,0 RT\n");
-            return pad.ToString();
         }
 
         [Fact]
@@ -62,7 +52,7 @@ namespace XboxMechShooter.Tests
         public void Stage1IsClearedByFiringAtTheBossAndReturnsToLevelSelect()
         {
             string storage = GameRun.NewStorage(null);
-            string[] trace = Lines(GameRun.Run(ToStage1Go + Strafe(3600)));
+            string[] trace = Lines(GameRun.Run(ToStage1Go + GameRun.Strafe(3600)));
             int hit = FirstFrame(trace, "sound bs1_damage");
             int clear = FirstFrame(trace, "sound clear");
             Assert.True(clear > hit);
@@ -84,7 +74,7 @@ namespace XboxMechShooter.Tests
         }
 
         // A blow that lands while the player is down or just up is refused: try on each frame.
-        static readonly string KnockOuts = string.Concat(Enumerable.Repeat("!\n", 300)) + "400:\n";
+        static readonly string KnockOuts = GameRun.Frames("!", 300) + "400:\n";
 
         [Fact]
         public void LosingAllLifeEndsInGameOverAndReturnsToLevelSelect()
@@ -115,11 +105,11 @@ namespace XboxMechShooter.Tests
         {
             bool[] cleared = { true, true, false, false, false, false };
             GameRun.NewStorage(cleared);
-            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n500:\n" + Strafe(300) + KnockOuts, KnockOut));
+            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n500:\n" + GameRun.Strafe(300) + KnockOuts, KnockOut));
             Assert.True(FirstFrame(stage2, "sound Stage2") > FirstFrame(stage2, "sound bs2_intro"));
             Assert.True(FirstFrame(stage2, "sound gameover") > FirstFrame(stage2, "UI\\go@"));
 
-            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n500:\n" + Strafe(300) + KnockOuts, KnockOut));
+            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n500:\n" + GameRun.Strafe(300) + KnockOuts, KnockOut));
             Assert.True(FirstFrame(stage3, "sound Stage3") > FirstFrame(stage3, "sound bs3_intro"));
             Assert.True(FirstFrame(stage3, "sound gameover") > FirstFrame(stage3, "UI\\go@"));
         }

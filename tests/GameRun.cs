@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
@@ -53,6 +54,21 @@ namespace XboxMechShooter.Tests
                 Console.SetIn(oldIn);
             }
             return trace.ToString();
+        }
+
+        // The same pad line for the given number of frames, each read on its own (as "!" lines must be).
+        public static string Frames(string line, int count)
+        {
+            return new StringBuilder().Insert(0, line + "\n", count).ToString();
+        }
+
+        // Strafes left and right with the trigger held: the player locks on by itself.
+        public static string Strafe(int frames)
+        {
+            StringBuilder pad = new StringBuilder();
+            for (int i = 0; i < frames / 60; i++)
+                pad.Append(i % 2 == 0 ? "60: LS=1,0 RT\n" : "60: LS=-1,0 RT\n");
+            return pad.ToString();
         }
 
         // A fresh storage folder for the game's containers, holding the given progress (none when null).

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
@@ -39,8 +38,9 @@ namespace XboxMechShooter.Tests
             NetworkGamer sender;
             while (me.ReceiveData(reader, out sender) > 0)
             {
-                m_PacketTypes.Add(reader.ReadInt32());
-                if (m_PacketTypes.Last() != 1)
+                int type = reader.ReadInt32();
+                m_PacketTypes.Add(type);
+                if (type != 1)
                     continue;
                 // Player state: battle time, position, dir, motion, frame, life, body rotation, 4 bytes, then the fire data.
                 reader.ReadInt32();
@@ -90,17 +90,12 @@ namespace XboxMechShooter.Tests
             me.SendData(writer, SendDataOptions.None, m_Peer.RemoteGamers[0]);
         }
 
-        static string Frames(string line, int count)
-        {
-            return new StringBuilder().Insert(0, line + "\n", count).ToString();
-        }
-
         [Fact]
         public void HostAndPeerPlayAVsBattleOverSystemLinkAndALeaverEndsTheNext()
         {
             GameRun.NewStorage(null);
             Environment.SetEnvironmentVariable("XNA_SYSTEMLINK_DIR", Path.Combine(Path.GetTempPath(), "MechTests", Guid.NewGuid().ToString("N")));
-            string pad = "45:\nA\n90:\nDown\n5:\nA\n40:\nA\n40:\n" + Frames("!", 20) + "A\n" + Frames("! RT", 500) + "A\n" + Frames("!", 200) + "A\n30:\n";
+            string pad = "45:\nA\n90:\nDown\n5:\nA\n40:\nA\n40:\n" + GameRun.Frames("!", 20) + "A\n" + GameRun.Frames("! RT", 500) + "A\n" + GameRun.Frames("!", 200) + "A\n30:\n";
             string[] trace;
             try
             {

@@ -31,9 +31,7 @@ namespace XboxMechShooter.Tests
         public void AClearIsSavedAndTheNextStartUnlocksTheNextLevel()
         {
             string storage = GameRun.NewStorage(null);
-            string pad = ToLevelSelect + "A\n380:\n";
-            for (int i = 0; i < 60; i++)
-                pad += i % 2 == 0 ? "60: LS=1,0 RT\n" : "60: LS=-1,0 RT\n";
+            string pad = ToLevelSelect + "A\n380:\n" + GameRun.Strafe(3600);
             Assert.Contains("sound clear", GameRun.RunFull(pad));
             Assert.Contains("<boolean>true</boolean>", File.ReadAllText(GameRun.SaveFile(storage)));
 
