@@ -57,7 +57,8 @@ namespace XboxMechShooter.Tests
             Matrix waist = posture.GetMatrix(0);
             Matrix leg = posture.GetMatrix(13);
 
-            // One record whose second keyframe turns the breast (bone 1) a quarter turn about its Z, as aiming does.
+            // One record whose second keyframe turns the breast (bone 1) a quarter turn about its Z, as
+            // MotionControl's body twist does, and pitches the right shoulder (bone 8) up by 0.3 about its Z.
             MotionData turn = new MotionData();
             turn.NumBone = 20;
             turn.NumKeyframe = 2;
@@ -75,18 +76,23 @@ namespace XboxMechShooter.Tests
                 }
             }
             turn.Keyframes[1].Transform[1].Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, MathHelper.PiOver2);
+            turn.Keyframes[1].Transform[8].Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, 0.3f);
 
             posture.CalcMotion(10.0f, turn);
             posture.CalcMatrix(0, Matrix.Identity);
-            Assert.Equal(-1.0f, posture.GetMatrix(1).Up.X, 4);
-            // The child bones follow their parent; the waist and legs do not move.
-            Assert.Equal(-1.0f, posture.GetMatrix(11).Backward.X, 4);
+            // The facing, Atan2(-Up.X, -Up.Z), grows by the turn: from Pi to -Pi/2.
+            Vector3 up = posture.GetMatrix(1).Up;
+            Assert.Equal(-MathHelper.PiOver2, (float)System.Math.Atan2(-up.X, -up.Z), 3);
+            // The right arm follows the breast, and the pitch raises its Backward (the barrel).
+            Assert.Equal(0.9553f, posture.GetMatrix(11).Backward.X, 3);
+            Assert.Equal(0.2955f, posture.GetMatrix(11).Backward.Y, 3);
+            // The waist and legs do not move.
             Assert.Equal(waist, posture.GetMatrix(0));
             Assert.Equal(leg, posture.GetMatrix(13));
 
             posture.CalcMotion(5.0f, turn);
             posture.CalcMatrix(0, Matrix.Identity);
-            Assert.Equal(-0.7071f, posture.GetMatrix(1).Up.X, 3);
+            Assert.Equal(0.7071f, posture.GetMatrix(1).Up.X, 3);
         }
     }
 }
