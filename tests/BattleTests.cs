@@ -12,11 +12,6 @@ namespace XboxMechShooter.Tests
         const string ToLevelSelect = "45:\nA\n30:\nA\n30:\n";
         const string ToStage1Go = ToLevelSelect + "A\n380:\n";
 
-        static string[] Lines(string trace)
-        {
-            return trace.Split('\n', StringSplitOptions.RemoveEmptyEntries);
-        }
-
         static int FirstFrame(string[] trace, string text)
         {
             string line = trace.First(l => l.Contains(text));
@@ -26,7 +21,7 @@ namespace XboxMechShooter.Tests
         [Fact]
         public void LevelSelectLocksUnclearedLevelsAndGoesBack()
         {
-            string[] trace = Lines(GameRun.Run(ToLevelSelect + "Right\n5:\nA\n5:\nRight\n5:\nRight\n5:\nB\n30:\n"));
+            string[] trace = GameRun.Lines(GameRun.Run(ToLevelSelect + "Right\n5:\nA\n5:\nRight\n5:\nRight\n5:\nB\n30:\n"));
             Assert.Contains(trace, l => l.Contains("UI\\menu_level1@456,168 UI\\level1_image@384,256"));
             Assert.Contains(trace, l => l.Contains("UI\\menu_level2@456,168 UI\\level2_image@384,256 UI\\target_ng@608,352"));
             Assert.Contains(trace, l => l.Contains("UI\\menu_level1@344,168 UI\\menu_level_hard@664,168"));
@@ -39,7 +34,7 @@ namespace XboxMechShooter.Tests
         [Fact]
         public void Stage1StartsWithItsIntroThenGoAndTheHud()
         {
-            string[] trace = Lines(GameRun.Run(ToStage1Go + "30:\n"));
+            string[] trace = GameRun.Lines(GameRun.Run(ToStage1Go + "30:\n"));
             int intro = FirstFrame(trace, "sound bs1_intro");
             int go = FirstFrame(trace, "UI\\go@");
             Assert.True(go > intro);
@@ -52,7 +47,7 @@ namespace XboxMechShooter.Tests
         public void Stage1IsClearedByFiringAtTheBossAndReturnsToLevelSelect()
         {
             string storage = GameRun.NewStorage(null);
-            string[] trace = Lines(GameRun.Run(ToStage1Go + GameRun.Strafe(3600)));
+            string[] trace = GameRun.Lines(GameRun.Run(ToStage1Go + GameRun.Strafe(3600)));
             int hit = FirstFrame(trace, "sound bs1_damage");
             int clear = FirstFrame(trace, "sound clear");
             Assert.True(clear > hit);
@@ -79,7 +74,7 @@ namespace XboxMechShooter.Tests
         [Fact]
         public void LosingAllLifeEndsInGameOverAndReturnsToLevelSelect()
         {
-            string[] trace = Lines(GameRun.Run(ToStage1Go + "200: RT\n" + KnockOuts, KnockOut));
+            string[] trace = GameRun.Lines(GameRun.Run(ToStage1Go + "200: RT\n" + KnockOuts, KnockOut));
             int over = FirstFrame(trace, "sound gameover");
             Assert.Equal(over, FirstFrame(trace, "UI\\gameover"));
             Assert.DoesNotContain(trace, l => l.Contains("sound clear"));
@@ -89,7 +84,7 @@ namespace XboxMechShooter.Tests
         [Fact]
         public void PauseResumesWithBAndQuitsToLevelSelect()
         {
-            string[] trace = Lines(GameRun.Run(ToStage1Go + "Start\n10:\nB\n10:\nStart\n10:\nDown\n5:\nA\n40:\n"));
+            string[] trace = GameRun.Lines(GameRun.Run(ToStage1Go + "Start\n10:\nB\n10:\nStart\n10:\nDown\n5:\nA\n40:\n"));
             string paused = "UI\\menu_resume_game";
             int first = Array.FindIndex(trace, l => l.Contains(paused));
             int resumed = Array.FindIndex(trace, first, l => !l.Contains(paused) && !l.Contains("sound"));
@@ -105,11 +100,11 @@ namespace XboxMechShooter.Tests
         {
             bool[] cleared = { true, true, false, false, false, false };
             GameRun.NewStorage(cleared);
-            string[] stage2 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n500:\n" + GameRun.Strafe(300) + KnockOuts, KnockOut));
+            string[] stage2 = GameRun.Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nA\n500:\n" + GameRun.Strafe(300) + KnockOuts, KnockOut));
             Assert.True(FirstFrame(stage2, "sound Stage2") > FirstFrame(stage2, "sound bs2_intro"));
             Assert.True(FirstFrame(stage2, "sound gameover") > FirstFrame(stage2, "UI\\go@"));
 
-            string[] stage3 = Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n500:\n" + GameRun.Strafe(300) + KnockOuts, KnockOut));
+            string[] stage3 = GameRun.Lines(GameRun.RunFull("45:\nA\n90:\nA\n40:\nRight\n5:\nRight\n5:\nA\n500:\n" + GameRun.Strafe(300) + KnockOuts, KnockOut));
             Assert.True(FirstFrame(stage3, "sound Stage3") > FirstFrame(stage3, "sound bs3_intro"));
             Assert.True(FirstFrame(stage3, "sound gameover") > FirstFrame(stage3, "UI\\go@"));
         }

@@ -56,6 +56,12 @@ namespace XboxMechShooter.Tests
             return trace.ToString();
         }
 
+        // The trace's lines.
+        public static string[] Lines(string trace)
+        {
+            return trace.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        }
+
         // The same pad line for the given number of frames, each read on its own (as "!" lines must be).
         public static string Frames(string line, int count)
         {

@@ -99,7 +99,7 @@ namespace XboxMechShooter.Tests
             string[] trace;
             try
             {
-                trace = GameRun.RunFull(pad, Peer).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                trace = GameRun.Lines(GameRun.RunFull(pad, Peer));
             }
             finally
             {

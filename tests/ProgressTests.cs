@@ -11,16 +11,11 @@ namespace XboxMechShooter.Tests
     {
         const string ToLevelSelect = "45:\nA\n90:\nA\n40:\n";
 
-        static string[] Lines(string trace)
-        {
-            return trace.Split('\n', StringSplitOptions.RemoveEmptyEntries);
-        }
-
         [Fact]
         public void FullVersionSignsInLoadsAndReachesTheMainMenu()
         {
             GameRun.NewStorage(null);
-            string[] trace = Lines(GameRun.RunFull("45:\nA\n90:\n"));
+            string[] trace = GameRun.Lines(GameRun.RunFull("45:\nA\n90:\n"));
             Assert.Contains("UI\\menu_single@360,130", trace.Last());
             // No trial mark on Network.
             Assert.DoesNotContain("UI\\target_ng", trace.Last());
@@ -35,7 +30,7 @@ namespace XboxMechShooter.Tests
             Assert.Contains("sound clear", GameRun.RunFull(pad));
             Assert.Contains("<boolean>true</boolean>", File.ReadAllText(GameRun.SaveFile(storage)));
 
-            string[] trace = Lines(GameRun.RunFull(ToLevelSelect + "Right\n5:\nA\n150:\n"));
+            string[] trace = GameRun.Lines(GameRun.RunFull(ToLevelSelect + "Right\n5:\nA\n150:\n"));
             Assert.Contains(trace, l => l.Contains("UI\\level1_image@384,256 UI\\menu_level_cleared@672,464"));
             Assert.Contains(trace, l => l.Contains("UI\\level2_image@384,256") && !l.Contains("UI\\target_ng"));
             Assert.Contains(trace, l => l.EndsWith(": sound bs2_intro"));
@@ -46,7 +41,7 @@ namespace XboxMechShooter.Tests
         {
             string storage = GameRun.NewStorage(new[] { true, true, true, true, true, false });
             string pad = ToLevelSelect + "Right\n5:\nRight\n5:\nRight\n5:\nRight\n5:\nRight\n5:\nA\n400:\n!\n300:\nA\n60:\n";
-            string[] trace = Lines(GameRun.RunFull(pad, () => Battle.SetClear()));
+            string[] trace = GameRun.Lines(GameRun.RunFull(pad, () => Battle.SetClear()));
             int ending = Array.FindIndex(trace, l => l.Contains("UI\\ending@128,128"));
             Assert.True(ending > Array.FindIndex(trace, l => l.EndsWith(": sound clear")));
             Assert.Contains(trace, l => l.EndsWith(": sound ending"));
@@ -59,7 +54,7 @@ namespace XboxMechShooter.Tests
         {
             string storage = GameRun.NewStorage(null);
             File.WriteAllText(GameRun.SaveFile(storage), "not a save");
-            string[] trace = Lines(GameRun.RunFull(ToLevelSelect + "Right\n10:\n"));
+            string[] trace = GameRun.Lines(GameRun.RunFull(ToLevelSelect + "Right\n10:\n"));
             Assert.DoesNotContain(trace, l => l.Contains("UI\\menu_level_cleared"));
             Assert.Contains("UI\\level2_image@384,256 UI\\target_ng@608,352", trace.Last());
         }
