@@ -29,6 +29,12 @@ namespace XboxMechShooter.Tests
             Assert.True(GameMath.CheckLineVsSphere(new Vector3(10, 0, 0), new Vector3(-10, 0, 0), Vector3.Zero, 2.0f, out hit));
             Assert.Equal(2.0f, hit.X, 3);
             Assert.False(GameMath.CheckLineVsSphere(new Vector3(10, 3, 0), new Vector3(-10, 3, 0), Vector3.Zero, 2.0f, out hit));
+
+            // A sphere of radius 1 beside a cylinder of radius 2 reaching 5 either side of its centre is pushed out
+            // sideways; one past the bottom end, clear of the rim, is not touched.
+            Assert.True(GameMath.CheckSphereVsCylinder(new Vector3(2.5f, 0, 0), 1.0f, Vector3.Zero, new Vector3(0, 5, 0), 2.0f, out hit));
+            Assert.Equal(3.0f, hit.X, 3);
+            Assert.False(GameMath.CheckSphereVsCylinder(new Vector3(2.5f, -5.9f, 0), 1.0f, Vector3.Zero, new Vector3(0, 5, 0), 2.0f, out hit));
         }
 
         [Fact]
@@ -64,6 +70,14 @@ namespace XboxMechShooter.Tests
             Assert.NotEqual(0, player.GetDeadTime());
             // Down: no more damage.
             Assert.False(player.CheckDamage(pos + new Vector3(10, 1, 0), pos + new Vector3(-10, 1, 0), 0.1f, 10, 0.0f, out hit));
+
+            // The ragdoll pulls a stretched bone of length 2 back to its length in one update.
+            RigidBody body = new RigidBody();
+            Vector3[] points = { new Vector3(0, 0, 0), new Vector3(0, 2, 0), new Vector3(1, 0, 0), new Vector3(1, 2, 0), new Vector3(0.5f, 0, 1), new Vector3(0.5f, 2, 1) };
+            body.Initialize(points, new RigidBody.Link[0], Matrix.CreateScale(1.2f) * Matrix.CreateTranslation(pos + new Vector3(0, 20, 0)), Vector3.Zero, 0.1f,
+                new[] { new RigidBody.Bone(0, 1, 0.0f, MathHelper.Pi) }, new[] { 0, 1, 2, 3, 4, 5 });
+            body.Update();
+            Assert.Equal(2.0f, Vector3.Distance(body.GetControlPoint()[0].Pos, body.GetControlPoint()[1].Pos), 3);
         }
 
         [Fact]

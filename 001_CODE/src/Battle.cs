@@ -389,7 +389,7 @@ public class Player{
     m_WaterRadius -= m_WaterRadius*0.1f;
 
     if(m_PowerUpTimer > 0){
-      if(m_ControlType == ControlType.Player)
+      if(m_ControlType != ControlType.Network)
         m_PowerUpTimer--;
       m_PowerUpValue += (1.0f-m_PowerUpValue)*0.1f;
     }else{

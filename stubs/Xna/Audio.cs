@@ -46,6 +46,6 @@ namespace Microsoft.Xna.Framework.Audio
 		public void Stop(AudioStopOptions options) { }
 	}
 
-	public class AudioListener { public Vector3 Position { get; set; } }
+	public class AudioListener { public Vector3 Position { get; set; } public Vector3 Forward { get; set; } }
 	public class AudioEmitter { public Vector3 Position { get; set; } }
 }

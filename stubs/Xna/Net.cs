@@ -61,18 +61,7 @@ namespace Microsoft.Xna.Framework.Net
 			Gamertag = gamertag;
 		}
 
-		// A local gamer's flag is seen locally at once and sent to the others.
-		public bool IsReady
-		{
-			get { return m_Ready; }
-			set
-			{
-				if (this is LocalNetworkGamer)
-					m_Session.SetReady(this, value);
-				else
-					m_Ready = value;
-			}
-		}
+		public bool IsReady { get { return m_Ready; } }
 	}
 
 	public class LocalNetworkGamer : NetworkGamer
@@ -80,6 +69,9 @@ namespace Microsoft.Xna.Framework.Net
 		internal Queue<Packet> m_Inbox = new Queue<Packet>();
 
 		internal LocalNetworkGamer(NetworkSession session, byte id, string gamertag) : base(session, id, gamertag) { }
+
+		// Seen locally at once and sent to the others.
+		public new bool IsReady { get { return m_Ready; } set { m_Session.SetReady(this, value); } }
 
 		// Every option travels reliably and in order over TCP. The writer is emptied, as XNA does.
 		public void SendData(PacketWriter data, SendDataOptions options, NetworkGamer recipient)
@@ -122,9 +114,10 @@ namespace Microsoft.Xna.Framework.Net
 		public NetworkSessionProperties SessionProperties { get; internal set; }
 	}
 
-	public class AvailableNetworkSessionCollection : ReadOnlyCollection<AvailableNetworkSession>
+	public class AvailableNetworkSessionCollection : ReadOnlyCollection<AvailableNetworkSession>, IDisposable
 	{
 		internal AvailableNetworkSessionCollection(IList<AvailableNetworkSession> list) : base(list) { }
+		public void Dispose() { }
 	}
 
 	public class NetworkSession : IDisposable

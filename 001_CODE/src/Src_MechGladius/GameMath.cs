@@ -308,7 +308,7 @@ namespace XboxMechShooter
                     spos2 = 0.0f;
                 }
             }
-            else if (hitleng <= Math.Abs(leng))
+            else if (Math.Abs(hitleng) <= leng)
             {
                 upos2 = 0.0f;
                 spos2 = rad + srad - msgleng;

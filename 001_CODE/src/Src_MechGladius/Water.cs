@@ -158,6 +158,7 @@ namespace XboxMechShooter
             m_OutSurface.Dispose();
 
             m_Control.Dispose();
+            Decl.Dispose();
         }
 
         private void Process(GraphicsDeviceManager graphics, RenderTarget2D target,int pass)

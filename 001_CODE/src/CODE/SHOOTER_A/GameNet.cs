@@ -130,6 +130,10 @@ namespace XboxMechShooter
 
             // 検索したセッションの参照メモリを開放しておく
             m_FindSession = null;
+            if (m_AvailableSessions != null)
+            {
+                m_AvailableSessions.Dispose();
+            }
             m_AvailableSessions = null;
             {
                 try
@@ -188,7 +192,7 @@ namespace XboxMechShooter
             {
                 return;
             }
-            NetworkGamer DefGamer = m_Session.LocalGamers[0];
+            LocalNetworkGamer DefGamer = m_Session.LocalGamers[0];
             DefGamer.IsReady = true;
         }
 

@@ -172,7 +172,7 @@ namespace XboxMechShooter
                         Vector3 vec = m_Point[m_Bone[i].Index1].Pos - m_Point[m_Bone[i].Index0].Pos;
                         Vector3 vn1 = Vector3.Normalize(vec);
                         float dist = vec.Length();
-                        Vector3 t0 = vec * (m_Bone[i].Dist - dist);
+                        Vector3 t0 = vn1 * (m_Bone[i].Dist - dist);
                         m_Point[m_Bone[i].Index0].Pos -= t0 * 0.5f;
                         m_Point[m_Bone[i].Index1].Pos += t0 * 0.5f;
                         float t1 = Vector3.Dot(vn0, vn1);

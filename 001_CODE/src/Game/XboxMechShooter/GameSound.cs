@@ -71,6 +71,7 @@ namespace XboxMechShooter
 		public static void SetListener(Vector3 pos, Vector3 forward)
 		{
 			m_Listner.Position = pos;
+			m_Listner.Forward = forward;
 		}
 		public static void InitBGM()
 		{

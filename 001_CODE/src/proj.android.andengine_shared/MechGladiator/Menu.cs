@@ -246,11 +246,13 @@ namespace XboxMechShooter
 
 		private static void LoadData()
 		{
+			StorageContainer container = null;
+			FileStream stream = null;
 			try
 			{
 				if( m_SelectedDevice != null )
 				{
-					StorageContainer container = m_SelectedDevice.OpenContainer( "MechGladiator" );
+					container = m_SelectedDevice.OpenContainer( "MechGladiator" );
 
 					string filename = Path.Combine( container.Path, "game.sav" );
 
@@ -260,7 +262,7 @@ namespace XboxMechShooter
 						return;
 					}
 
-					FileStream stream	= File.Open( filename, FileMode.Open, FileAccess.Read );
+					stream				= File.Open( filename, FileMode.Open, FileAccess.Read );
 					XmlSerializer xmlSerializer = new XmlSerializer( typeof( GameDataSt ) );
 					GameDataSt data		= (GameDataSt)xmlSerializer.Deserialize( stream );
 					stream.Close();
@@ -271,23 +273,33 @@ namespace XboxMechShooter
 			}
 			catch( Exception )
 			{
+				if( stream != null )
+				{
+					stream.Close();
+				}
+				if( container != null )
+				{
+					container.Dispose();
+				}
 				return;
 			}
 		}
 
 		private static void SaveData()
 		{
+			StorageContainer container = null;
+			FileStream stream = null;
 			try
 			{
 				if( m_SelectedDevice != null )
 				{
-					StorageContainer container = m_SelectedDevice.OpenContainer( "MechGladiator" );
+					container = m_SelectedDevice.OpenContainer( "MechGladiator" );
 					string filename = Path.Combine( container.Path, "game.sav" );
 					GameDataSt data;
 					data			= new GameDataSt();
 					data			= m_GameData;
 
-					FileStream stream	= File.Open( filename, FileMode.Create );
+					stream				= File.Open( filename, FileMode.Create );
 					XmlSerializer xmlSerializer = new XmlSerializer( typeof( GameDataSt ) );
 					xmlSerializer.Serialize( stream, data );
 					stream.Close();
@@ -296,6 +308,14 @@ namespace XboxMechShooter
 			}
 			catch( Exception )
 			{
+				if( stream != null )
+				{
+					stream.Close();
+				}
+				if( container != null )
+				{
+					container.Dispose();
+				}
 				return;
 			}
 		}
