@@ -93,6 +93,12 @@ namespace XboxMechShooter.Tests
             posture.CalcMotion(5.0f, turn);
             posture.CalcMatrix(0, Matrix.Identity);
             Assert.Equal(0.7071f, posture.GetMatrix(1).Up.X, 3);
+
+            // The shot's blend down the right arm, from a record that holds only the first 9 bones.
+            foreach (Keyframe key in turn.Keyframes)
+                System.Array.Resize(ref key.Transform, 9);
+            posture.CalcMotionBlendHierarchy(8, 10.0f, turn, 1.0f);
+            Assert.Equal(0.2955f, posture.GetMotMatrix(8).M12, 3);
         }
     }
 }

@@ -91,9 +91,10 @@ namespace DrawSystem360
 
         private static void RenderNum(int num, Vector2 pos, Color color, float step, float scale)
         {
+            bool minus = (num < 0);
             for (int i = 0; i < 12; ++i)
             {
-                int dsp = num % 10;
+                int dsp = System.Math.Abs(num % 10);
                 m_SpriteBatch.DrawString(m_SpriteFont, dsp.ToString(), pos, color, 0.0f, new Vector2(0, 0), scale, SpriteEffects.None, 0.0f);
                 num /= 10;
                 if (num == 0)
@@ -104,6 +105,11 @@ namespace DrawSystem360
                 {
                     pos.X = pos.X - step;
                 }
+            }
+            if (minus)
+            {
+                pos.X = pos.X - step;
+                m_SpriteBatch.DrawString(m_SpriteFont, "-", pos, color, 0.0f, new Vector2(0, 0), scale, SpriteEffects.None, 0.0f);
             }
         }
     }

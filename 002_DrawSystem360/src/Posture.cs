@@ -58,8 +58,9 @@ namespace DrawSystem360
             }
             if ((prekey == -1) || (nextkey == -1))
             {
-                prekey = 0;
-                nextkey = 0;
+                // before the first keyframe, or past the last: hold it
+                prekey = (prekey == -1) ? 0 : prekey;
+                nextkey = prekey;
                 ratio = 0.0f;
             }
             else if (prekey == nextkey)
@@ -118,10 +119,13 @@ namespace DrawSystem360
 
         public void CalcMotionBlendSub(int idx, MotionData mot, int prekey, int nextkey, float ratio, float weight)
         {
-            Quaternion q = Quaternion.Lerp(mot.Keyframes[prekey].Transform[idx].Rotation, mot.Keyframes[nextkey].Transform[idx].Rotation, ratio);
-            Matrix mot_mat = Matrix.CreateFromQuaternion(q);
-            mot_mat.Translation = Vector3.Lerp(mot.Keyframes[prekey].Transform[idx].Translation, mot.Keyframes[nextkey].Transform[idx].Translation, ratio);
-            m_MotMatrix[idx] = Lerp(m_MotMatrix[idx], mot_mat, weight);
+            if (idx < mot.Keyframes[0].Transform.Length)
+            {
+                Quaternion q = Quaternion.Lerp(mot.Keyframes[prekey].Transform[idx].Rotation, mot.Keyframes[nextkey].Transform[idx].Rotation, ratio);
+                Matrix mot_mat = Matrix.CreateFromQuaternion(q);
+                mot_mat.Translation = Vector3.Lerp(mot.Keyframes[prekey].Transform[idx].Translation, mot.Keyframes[nextkey].Transform[idx].Translation, ratio);
+                m_MotMatrix[idx] = Lerp(m_MotMatrix[idx], mot_mat, weight);
+            }
 
             if (m_BoneData.Bones[idx].Sibling >= 0)
             {

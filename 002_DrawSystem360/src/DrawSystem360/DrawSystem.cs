@@ -191,8 +191,8 @@ namespace DrawSystem360
 			//------- スプライト初期化.
 			m_SpriteBatch = new SpriteBatch( graphics.GraphicsDevice );
 			m_SpriteCount = 0;
-			m_SpriteReq = new SpriteReqSt[(int)ConstantValue.DrawReqMax];
-			for(int ii = 0; ii < (int)ConstantValue.DrawReqMax; ii++)
+			m_SpriteReq = new SpriteReqSt[(int)ConstantValue.PSPMax];
+			for(int ii = 0; ii < (int)ConstantValue.PSPMax; ii++)
 			{
 				m_SpriteReq[ii] = new SpriteReqSt();
 			}
@@ -248,12 +248,13 @@ namespace DrawSystem360
 					pass = m_Effect.CurrentTechnique.Passes[(int)ShaderPass.Last];
 				}
 				pass.Begin();
-				m_Effect.Parameters["texTexture2"].SetValue(m_SplitBackTexture[0]);
+				m_Effect.Parameters["texTexture2"].SetValue((Texture)null);	// one glare buffer serves both views: none here
+				m_Effect.Parameters["texBackBuffer"].SetValue(m_SplitBackTexture[0]);
 				m_Effect.Parameters["texTextureEff"].SetValue(m_SplitEffectTexture[0]);
 				m_Effect.Parameters["texTexture3"].SetValue(m_SplitStarTexture[0]);
 				m_Effect.CommitChanges();
 				graphics.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, SplitVertices0, 0, 2);
-				m_Effect.Parameters["texTexture2"].SetValue(m_SplitBackTexture[1]);
+				m_Effect.Parameters["texBackBuffer"].SetValue(m_SplitBackTexture[1]);
 				m_Effect.Parameters["texTextureEff"].SetValue(m_SplitEffectTexture[1]);
 				m_Effect.Parameters["texTexture3"].SetValue(m_SplitStarTexture[1]);
 				m_Effect.CommitChanges();
