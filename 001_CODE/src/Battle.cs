@@ -374,7 +374,7 @@ public class Player{
     if(m_FistDispTimer > 0){
       if(m_AttckExist)
         CheckAttack();
-      if(m_ControlType == ControlType.Player)
+      if(m_ControlType != ControlType.Network)
         m_FistDispTimer--;
     }
 
