@@ -469,7 +469,7 @@ namespace XboxMechShooter
                             // 自分のだけ表示
                             m_MineTimer[i] = GameMath.RoundAngle(m_MineTimer[i] + 0.2f);
                             float per = (float)Math.Sin(m_MineTimer[i]) * 0.4f + 0.6f;
-                            DrawSystem.DrawModelColor(14, DrawSystem.ShaderPass.MColor, m0, 0, 0, null, null, 1.0f, new Vector4(1, 1, 1, 0), new Vector3(1, 0.3f, 0.3f) * per);
+                            DrawSystem.DrawModelColor((int)Game1.ModelID.Ball, DrawSystem.ShaderPass.MColor, m0, 0, 0, null, null, 1.0f, new Vector4(1, 1, 1, 0), new Vector3(1, 0.3f, 0.3f) * per);
                         }
                     }
                 }

@@ -540,7 +540,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 
             if (m_Bullet[idx].MaxLife - m_Bullet[idx].Life < 3)
@@ -597,7 +597,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 
             if (m_Bullet[idx].MaxLife - m_Bullet[idx].Life < 3)
@@ -648,7 +648,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(17, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
         }
 
@@ -713,7 +713,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
         }
 
@@ -793,7 +793,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 
 			if (m_Bullet[idx].MaxLife - m_Bullet[idx].Life < 3)
@@ -851,7 +851,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(17, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -890,7 +890,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 
             if (m_Bullet[idx].MaxLife - m_Bullet[idx].Life < 3)
@@ -967,7 +967,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(17, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1036,7 +1036,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1076,7 +1076,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(16, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 
             if (m_Bullet[idx].MaxLife - m_Bullet[idx].Life < 3)
@@ -1128,7 +1128,7 @@ namespace XboxMechShooter
 			Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(18, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Bomb, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1178,7 +1178,7 @@ namespace XboxMechShooter
 			Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(19, DrawSystem.ShaderPass.Trans, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.BombS, DrawSystem.ShaderPass.Trans, mat, 0, 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1214,7 +1214,7 @@ namespace XboxMechShooter
 			Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(23, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Boss00Bullet, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
                                     null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1270,10 +1270,10 @@ namespace XboxMechShooter
 			mat = mat2 * mat;
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(23, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Boss00Bullet, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 
-            DrawSystem.DrawModel(23, DrawSystem.ShaderPass.Edge2, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Boss00Bullet, DrawSystem.ShaderPass.Edge2, mat, 0, 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 		}
         
@@ -1312,7 +1312,7 @@ namespace XboxMechShooter
 			mat = mat2 * mat;
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(13, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Monolith, DrawSystem.ShaderPass.Reflect, mat, (int)(Map.GetEnvTexID()), 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1334,7 +1334,7 @@ namespace XboxMechShooter
 			Matrix mat = Matrix.CreateScale(f2);
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(29, DrawSystem.ShaderPass.Glare, mat, (int)(Map.GetEnvTexID()), 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Boss00Explode, DrawSystem.ShaderPass.Glare, mat, (int)(Map.GetEnvTexID()), 0,
                                  null, null, 1, new Vector4(1 - f, 1, 1, 0));
 
         }
@@ -1385,7 +1385,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-			DrawSystem.DrawModelColor(17, DrawSystem.ShaderPass.Glare, mat, 0, 0,
+			DrawSystem.DrawModelColor((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Glare, mat, 0, 0,
                                       null, null, 1, new Vector4(1, 1, 1, 0), new Vector3(1, 0.7f, 0.5f));
 		}
 
@@ -1423,7 +1423,7 @@ namespace XboxMechShooter
 			mat = mat2 * mat;
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(36, DrawSystem.ShaderPass.Trans, mat, (int)(Map.GetEnvTexID()), 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Boss02Bullet, DrawSystem.ShaderPass.Trans, mat, (int)(Map.GetEnvTexID()), 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 		}
 
@@ -1487,7 +1487,7 @@ namespace XboxMechShooter
 			Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModel(23, DrawSystem.ShaderPass.Edge2, mat, 0, 0,
+            DrawSystem.DrawModel((int)Game1.ModelID.Boss00Bullet, DrawSystem.ShaderPass.Edge2, mat, 0, 0,
                                  null, null, 1, new Vector4(1, 1, 1, 0));
 		}
         
@@ -1541,7 +1541,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-			DrawSystem.DrawModelColor(17, DrawSystem.ShaderPass.Glare, mat, 0, 0,
+			DrawSystem.DrawModelColor((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Glare, mat, 0, 0,
                                       null, null, 1, new Vector4(1, 1, 1, 0), new Vector3(1, 1, 1));
 		}
 
@@ -1611,7 +1611,7 @@ namespace XboxMechShooter
 				Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
 				mat.Translation = m_Bullet[idx].Pos;
 
-                DrawSystem.DrawModelColor(17, DrawSystem.ShaderPass.Glare, mat, 0, 0,
+                DrawSystem.DrawModelColor((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Glare, mat, 0, 0,
                                           null, null, 1, new Vector4(1, 1, 1, 0), new Vector3(2, 1, 0.5f));
 			}
 		}
@@ -1677,7 +1677,7 @@ namespace XboxMechShooter
 				Matrix mat = Matrix.CreateScale(f, 30, f);
 				mat.Translation = m_Bullet[idx].Pos;
 
-                DrawSystem.DrawModelColor(58, DrawSystem.ShaderPass.LightTex, mat, 18, 0,
+                DrawSystem.DrawModelColor((int)Game1.ModelID.Cylinder, DrawSystem.ShaderPass.LightTex, mat, (int)Game1.TextureID.Bar, 0,
                                           null, null, -1, new Vector4(1, 1, 1, 0), new Vector3(2, 2, 0.7f));
 			}
 			else
@@ -1685,7 +1685,7 @@ namespace XboxMechShooter
 				Matrix mat = Matrix.CreateScale(0.025f, 30, 0.025f);
 				mat.Translation = m_Bullet[idx].Pos;
 
-                DrawSystem.DrawModelColor(58, DrawSystem.ShaderPass.LightTex, mat, 18, 0,
+                DrawSystem.DrawModelColor((int)Game1.ModelID.Cylinder, DrawSystem.ShaderPass.LightTex, mat, (int)Game1.TextureID.Bar, 0,
                                           null, null, -1, new Vector4(1, 1, 1, 0), new Vector3(1, 0.2f, 0.1f));
 			}
 		}
@@ -1713,7 +1713,7 @@ namespace XboxMechShooter
             Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
             mat.Translation = m_Bullet[idx].Pos;
 
-			DrawSystem.DrawModelColor(16, DrawSystem.ShaderPass.Glare, mat, 0, 0,
+			DrawSystem.DrawModelColor((int)Game1.ModelID.Bullet, DrawSystem.ShaderPass.Glare, mat, 0, 0,
                                       null, null, 1, new Vector4(1, 1, 1, 0), new Vector3(2, 1, 0.5f));
 		}
         
@@ -1854,7 +1854,7 @@ namespace XboxMechShooter
 			Matrix mat = Matrix.CreateWorld(new Vector3(0, 0, 0), m_Bullet[idx].Vector, new Vector3(0, 1, 0));
 			mat.Translation = m_Bullet[idx].Pos;
 
-            DrawSystem.DrawModelColor(17, DrawSystem.ShaderPass.Glare, mat, 0, 0,
+            DrawSystem.DrawModelColor((int)Game1.ModelID.Bullet2, DrawSystem.ShaderPass.Glare, mat, 0, 0,
                                       null, null, 1, new Vector4(1, 1, 1, 0), new Vector3(1, 1, 1));
 		}
 

@@ -186,17 +186,17 @@ namespace XboxMechShooter
                 {
                     Matrix m_Temp = Matrix.CreateScale(1.0f, m_BodyScale, 1.0f) * m_Matrix;
                     // Body
-                    DrawSystem360.DrawSystem.DrawModel(30, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                         m_Temp,
                                                         (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                         new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
-                    DrawSystem360.DrawSystem.DrawModel(30,
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body,
                                                         DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                         m_Temp,
                                                         0, 0, null, null, -1);
                     if (m_Target[0].m_Exist)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(37, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Core, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp,
                                                             (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
@@ -206,21 +206,21 @@ namespace XboxMechShooter
                 {
                     Matrix m_Temp = Matrix.CreateScale(m_BodyScale) * m_Matrix;
                     // Body
-                    DrawSystem360.DrawSystem.DrawModel(39, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body2, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                         m_Temp,
                                                         (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                         new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
-                    DrawSystem360.DrawSystem.DrawModel(39,
+                    DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body2,
                                                         DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                         m_Temp,
                                                         0, 0, null, null, -1);
                     if (m_Target[0].m_Exist)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(40, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Core2, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp,
                                                             (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
-                        DrawSystem360.DrawSystem.DrawModel(40,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Core2,
                                                             DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, -1);
@@ -1356,29 +1356,29 @@ namespace XboxMechShooter
                     // Draw
                     if (i == m_Pos.Length - 2)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(32, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg2, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(32, DrawSystem360.DrawSystem.ShaderPass.Edge,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg2, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                         if (m_DrawCore)
                         {
-                            DrawSystem360.DrawSystem.DrawModel(35, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                            DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02LegCore, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                                 m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                                 new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         }
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.Edge,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                         // Fire Effect
                         if (m_AttackBright > 0.01f)
                         {
                             Matrix m_Temp2 = Matrix.CreateRotationZ(m_AttackAngle) * m_Temp;
-                            DrawSystem360.DrawSystem.DrawModel(38, DrawSystem360.DrawSystem.ShaderPass.LightTex,
+                            DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Attack, DrawSystem360.DrawSystem.ShaderPass.LightTex,
                                                                 m_Temp2,
                                                                 0, 0, null, null, 5.0f,
                                                                 new Vector4(m_AttackBright, 1.0f, 1.0f, 0.0f));
@@ -1386,25 +1386,25 @@ namespace XboxMechShooter
                     }
                     else if (i == 0)
                     {
-                        DrawSystem360.DrawSystem.DrawModel(33, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg3, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(33, DrawSystem360.DrawSystem.ShaderPass.Edge,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg3, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                     }
                     else
                     {
-                        DrawSystem360.DrawSystem.DrawModel(31, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(31, DrawSystem360.DrawSystem.ShaderPass.Edge,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
                                                             m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
-                        DrawSystem360.DrawSystem.DrawModel(34, DrawSystem360.DrawSystem.ShaderPass.Edge,
+                        DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.Edge,
                                                             m_Temp,
                                                             0, 0, null, null, 5.0f);
                     }

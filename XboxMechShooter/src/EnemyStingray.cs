@@ -164,24 +164,24 @@ namespace XboxMechShooter
 
 				Matrix mtx = m_Matrix;
 				mtx.Translation = m_WingRPos;
-				DrawSystem.DrawModelColor( 42,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03Wing,
 					DrawSystem.ShaderPass.MColor, mtx, 0, 0,
 					null, null, -1.0f,
 					new Vector4(1, 1, 1, m_DeathBright), color );
 				mtx.Translation = m_WingLPos;
-				DrawSystem.DrawModelColor( 42,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03Wing,
 					DrawSystem.ShaderPass.MColor, mtx, 0, 0,
 					null, null, -1.0f,
 					new Vector4(1, 1, 1, m_DeathBright), color );
 
-				DrawSystem.DrawModelColor( 41,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03Body,
 					DrawSystem.ShaderPass.MColor,
 					m_Matrix, 0, 0, null, null,
 					-1.0f,
 					new Vector4(1, 1, 1, m_DeathBright),
 					color );
 
-				DrawSystem.DrawModelColor( 43,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03Core,
 					DrawSystem.ShaderPass.MColor,
 					m_Matrix, 0, 0, null, null,
 					-1.0f,
@@ -1052,11 +1052,11 @@ namespace XboxMechShooter
 				Matrix mtx = Matrix.CreateRotationY( m_BatteryDir );
 				mtx.Translation = m_BatteryPos;
 
-				DrawSystem.DrawModelColor( 45,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03Battery,
 					DrawSystem.ShaderPass.Glare, mtx, 0, 0,
 					null, null, 2.0f,
 					new Vector4( 1, 1, 1, 0 ), color );
-				DrawSystem.DrawModelColor( 46,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03BatteryCore,
 					DrawSystem.ShaderPass.Glare, mtx, 0, 0,
 					null, null, 2.0f,
 					new Vector4( 1, 1, 1, 0 ), color2 );
@@ -1064,7 +1064,7 @@ namespace XboxMechShooter
 				mtx = Matrix.CreateRotationY( m_BatteryBarrier );
 				mtx.Translation = m_BatteryPos;
 
-				DrawSystem.DrawModelColor( 47,
+				DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03BatteryBarrier,
 					DrawSystem.ShaderPass.Barrier, mtx, 0, 0,
 					null, null, 2.0f,
 					new Vector4( 1, 1, 1, 0 ), new Vector3( 0.25f, 0.25f, 0.05f ) );
@@ -1168,7 +1168,7 @@ namespace XboxMechShooter
 			mtx *= m_Matrix;
 			mtx.Translation += mtx.Backward * 5.0f;
 
-			DrawSystem.DrawModelColor( 44,
+			DrawSystem.DrawModelColor( (int)Game1.ModelID.Boss03Reflect,
 				DrawSystem.ShaderPass.Glare, mtx, 0, 0,
 				null, null, -1.0f,
 				new Vector4( 1, 1, 1, m_ReflectTimer / 20.0f ), color );

@@ -81,7 +81,7 @@ namespace XboxMechShooter
                     dc = -24;
                 }
                 if (Battle.GetCurrentPlayer().GetOffsetType() == Player.OffsetType.None) {
-                    DrawSystem.SpriteRect(22, new Rectangle((int)(pos.X * 640) + 640 - 64, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
+                    DrawSystem.SpriteRect((int)Game1.TextureID.UITarget, new Rectangle((int)(pos.X * 640) + 640 - 64, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
                 }
                 else {
                     int  d, add;
@@ -93,11 +93,11 @@ namespace XboxMechShooter
                         d = 128;
                         add = -32;
                     }
-                    DrawSystem.SpriteRect(22, new Rectangle((int)(pos.X * 640) + 640 - 64 + d, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
+                    DrawSystem.SpriteRect((int)Game1.TextureID.UITarget, new Rectangle((int)(pos.X * 640) + 640 - 64 + d, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
                     c.A /= 2;
                     d += add;
                     for (int  i = 0; i < 3; i++) {
-                        DrawSystem.SpriteRect(22, new Rectangle((int)(pos.X * 640) + 640 - 64 + d, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
+                        DrawSystem.SpriteRect((int)Game1.TextureID.UITarget, new Rectangle((int)(pos.X * 640) + 640 - 64 + d, 360 - (int)(pos.Y * 360) - 64, 128, 128), c);
                         c.A += (byte)dc;
                         d += add;
                     }
@@ -113,13 +113,13 @@ namespace XboxMechShooter
                 red.Y = gray.Y;
                 red.Width = 122 - gauge_width;
                 red.Height = 10;
-                DrawSystem.SpriteRect(21, gray, cy);
-                DrawSystem.SpriteRect(21, red, cr);
-                DrawSystem.Sprite(23, new Vector2(gx, gy), Color.White);
+                DrawSystem.SpriteRect((int)Game1.TextureID.UIWhite16, gray, cy);
+                DrawSystem.SpriteRect((int)Game1.TextureID.UIWhite16, red, cr);
+                DrawSystem.Sprite((int)Game1.TextureID.UITargetLifeW, new Vector2(gx, gy), Color.White);
 
                 if (Battle.IsTargetEnable(Battle.GetCurrentPlayer().GetTargetIndex()) == false) {
                     Color  c2 = new Color(255, 64, 64, 128);
-                    DrawSystem.Sprite(25, new Vector2(gx + 32, gy - 128 + 32), c2);
+                    DrawSystem.Sprite((int)Game1.TextureID.UITargetNG, new Vector2(gx + 32, gy - 128 + 32), c2);
                 }
                 else {
                     m_LockOnAlert = false;
@@ -131,53 +131,53 @@ namespace XboxMechShooter
                     if (a > 255)  a = 255;
                     Color  c2 = new Color(255, 200, 160, (byte)a);
                     Rectangle  rect = new Rectangle((int)gx - plus, (int)gy - 128 - plus, 128 + plus * 2, 128 + plus * 2);
-                    DrawSystem.SpriteRect(24, rect, c2);
+                    DrawSystem.SpriteRect((int)Game1.TextureID.UITargetHit, rect, c2);
                 }
             }
 
             // VS Mode
             if (Battle.IsVSMode()) {
                 float  x = 256;
-                DrawSystem.Sprite(30, new Vector2(x, 640 - 6), Color.White);
-                DrawSystem.Sprite(26, new Vector2(x + 32, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UIButtonA, new Vector2(x, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UICtrlJump, new Vector2(x + 32, 640 - 6), Color.White);
                 x += 256;
-                DrawSystem.Sprite(32, new Vector2(x, 640 - 6), Color.White);
-                DrawSystem.Sprite(27, new Vector2(x + 32, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UIButtonX, new Vector2(x, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UICtrlDash, new Vector2(x + 32, 640 - 6), Color.White);
                     x += 256;
-                DrawSystem.Sprite(34, new Vector2(x, 640 - 6), Color.White);
-                DrawSystem.Sprite(29, new Vector2(x + 64, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UILStick, new Vector2(x, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UICtrlAiming, new Vector2(x + 64, 640 - 6), Color.White);
             }
             else {
                 float  x = 256;
-                DrawSystem.Sprite(30, new Vector2(x, 640 - 6), Color.White);
-                DrawSystem.Sprite(26, new Vector2(x + 32, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UIButtonA, new Vector2(x, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UICtrlJump, new Vector2(x + 32, 640 - 6), Color.White);
                 x += 256;
-                DrawSystem.Sprite(32, new Vector2(x, 640 - 6), Color.White);
-                DrawSystem.Sprite(27, new Vector2(x + 32, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UIButtonX, new Vector2(x, 640 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UICtrlDash, new Vector2(x + 32, 640 - 6), Color.White);
                 if (Battle.NumActiveTarget() > 1) {
                     x += 256;
-                    DrawSystem.Sprite(33, new Vector2(x, 640 - 6), Color.White);
-                    DrawSystem.Sprite(28, new Vector2(x + 32, 640 - 6), Color.White);
+                    DrawSystem.Sprite((int)Game1.TextureID.UIButtonY, new Vector2(x, 640 - 6), Color.White);
+                    DrawSystem.Sprite((int)Game1.TextureID.UICtrlTarget, new Vector2(x + 32, 640 - 6), Color.White);
                 }
             }
 
                 // Left Weapon
             if (Battle.GetCurrentPlayer().GetLWeaponCount() > 0) {
-                DrawSystem.Sprite(36, new Vector2(128, 480 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UILT, new Vector2(128, 480 - 6), Color.White);
                 for (int  i = 0; i < Battle.GetCurrentPlayer().GetLWeaponCount(); i++) {
-                    DrawSystem.Sprite(38, new Vector2(104 + i * 32, 560 - 6), Color.White);
+                    DrawSystem.Sprite((int)Game1.TextureID.UILBullet, new Vector2(104 + i * 32, 560 - 6), Color.White);
                 }
-                DrawSystem.Sprite(41 + (int)Battle.GetCurrentPlayer().GetLWeaponType() - 1, new Vector2(64, 440 - 6), Color.White);
+                DrawSystem.Sprite((int)Game1.TextureID.UILWTomahawk + (int)Battle.GetCurrentPlayer().GetLWeaponType() - 1, new Vector2(64, 440 - 6), Color.White);
             }
             
             // Right Weapon
-            DrawSystem.Sprite(35, new Vector2(1088, 480 - 6), Color.White);
+            DrawSystem.Sprite((int)Game1.TextureID.UIRT, new Vector2(1088, 480 - 6), Color.White);
             
             Color  ec;
             Color  bc = new Color(64, 64, 64, 128);
             if (Battle.GetCurrentPlayer().IsRWCharge()) {
                 ec = new Color(255, 64, 64, 128);    // red
-                DrawSystem.Sprite(25, new Vector2(1088, 480 - 6), new Color(255, 64, 64, 128));
+                DrawSystem.Sprite((int)Game1.TextureID.UITargetNG, new Vector2(1088, 480 - 6), new Color(255, 64, 64, 128));
             }
             else {
                 ec = new Color(255, 255, 128, 192);   // light yellow
@@ -190,9 +190,9 @@ namespace XboxMechShooter
             red2.Y = gray2.Y;
             red2.Width = 122 - blue;
             red2.Height = 10;
-            DrawSystem.SpriteRect(21, gray2, ec);
-            DrawSystem.SpriteRect(21, red2, bc);
-            DrawSystem.Sprite(23, new Vector2(bx, by), Color.White);
+            DrawSystem.SpriteRect((int)Game1.TextureID.UIWhite16, gray2, ec);
+            DrawSystem.SpriteRect((int)Game1.TextureID.UIWhite16, red2, bc);
+            DrawSystem.Sprite((int)Game1.TextureID.UITargetLifeW, new Vector2(bx, by), Color.White);
 
                 // Life (Green)
             int  l_green = (int)(506 * Battle.GetCurrentPlayer().GetLifeRatio());
@@ -206,9 +206,9 @@ namespace XboxMechShooter
             red3.Y = gray3.Y;
             red3.Width = 506 - l_green;
             red3.Height = 10;
-            DrawSystem.SpriteRect(21, gray3, cy2);
-            DrawSystem.SpriteRect(21, red3, cr2);
-            DrawSystem.Sprite(37, new Vector2(96, 54), Color.White);
+            DrawSystem.SpriteRect((int)Game1.TextureID.UIWhite16, gray3, cy2);
+            DrawSystem.SpriteRect((int)Game1.TextureID.UIWhite16, red3, cr2);
+            DrawSystem.Sprite((int)Game1.TextureID.UIPlayerLifeW, new Vector2(96, 54), Color.White);
 
                 // Go
             if (m_GoTimer > 0) {
@@ -226,7 +226,7 @@ namespace XboxMechShooter
                 int  h = (int)(64 * scale);
                 Color  gc = new Color(255, 255, 255, a);
                 Rectangle  rect = new Rectangle(640 - w, 300 - h, w * 2, h * 2);
-                DrawSystem.SpriteRect(46, rect, gc);
+                DrawSystem.SpriteRect((int)Game1.TextureID.UIGo, rect, gc);
             }
                 // Gameover
             if (m_GameOverTimer > 0) {
@@ -235,10 +235,10 @@ namespace XboxMechShooter
                 if (a > 255) a = 255;
                 Color  gc = new Color(255, 255, 255, (byte)a);
                 if (Battle.IsVSMode()) {
-                    DrawSystem.Sprite(52, new Vector2(512, 256 - 20), gc);
+                    DrawSystem.Sprite((int)Game1.TextureID.UILose, new Vector2(512, 256 - 20), gc);
                 }
                 else {
-                    DrawSystem.Sprite(47, new Vector2(384, 256 - 20), gc);
+                    DrawSystem.Sprite((int)Game1.TextureID.UIGameOver, new Vector2(384, 256 - 20), gc);
                 }
             }
                 // Clear
@@ -248,10 +248,10 @@ namespace XboxMechShooter
                 if (a > 255) a = 255;
                 Color  gc = new Color(255, 255, 255, (byte)a);
                 if (Battle.IsVSMode()) {
-                    DrawSystem.Sprite(51, new Vector2(512, 256 - 20), gc);
+                    DrawSystem.Sprite((int)Game1.TextureID.UIWin, new Vector2(512, 256 - 20), gc);
                 }
                 else {
-                    DrawSystem.Sprite(48, new Vector2(384, 256 - 20), gc);
+                    DrawSystem.Sprite((int)Game1.TextureID.UIClear, new Vector2(384, 256 - 20), gc);
                 }
             }
         }

@@ -196,7 +196,7 @@ namespace XboxMechShooter
 				DrawSystem360.DrawSystem.SetStarColor(1f, 0.8f, 0.6f, 1f);
 				DrawSystem360.DrawSystem.SetGlareParam(256f, 0.2f, 1f, 0f);
 				Map.m_EnvTexID = Game1.TextureID.Env01;
-				model = DrawSystem360.DrawSystem.GetModel(5);
+				model = DrawSystem360.DrawSystem.GetModel((int)Game1.ModelID.Map01);
 				break;
 			}
 			case Map.MapID.Map02:
@@ -206,8 +206,8 @@ namespace XboxMechShooter
 				DrawSystem360.DrawSystem.SetStarColor(1f, 1f, 1f, 1f);
 				DrawSystem360.DrawSystem.SetGlareParam(256f, 2f, 0.75f, 0f);
 				Map.m_EnvTexID = Game1.TextureID.Env02;
-				model = DrawSystem360.DrawSystem.GetModel(6);
-				DrawSystem360.Particle.SetQuadTex(17);
+				model = DrawSystem360.DrawSystem.GetModel((int)Game1.ModelID.Map02);
+				DrawSystem360.Particle.SetQuadTex((int)Game1.TextureID.Circle);
 				break;
 			}
 			case Map.MapID.Map03:
@@ -217,7 +217,7 @@ namespace XboxMechShooter
 				DrawSystem360.DrawSystem.SetStarColor(1f, 1f, 1f, 1f);
 				DrawSystem360.DrawSystem.SetGlareParam(256f, 1f, 0.5f, 0f);
 				Map.m_EnvTexID = Game1.TextureID.Env03;
-				model = DrawSystem360.DrawSystem.GetModel(7);
+				model = DrawSystem360.DrawSystem.GetModel((int)Game1.ModelID.Map03);
 				break;
 			}
 			}
@@ -379,10 +379,10 @@ namespace XboxMechShooter
 			default:
 			case Map.MapID.Map01:
 			{
-				DrawSystem360.DrawSystem.DrawModel(8, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, Matrix.Identity, 5, 0, null, null, 100f);
-				DrawSystem360.DrawSystem.DrawModel(9, DrawSystem360.DrawSystem.ShaderPass.Reflect, Matrix.Identity, (int)Map.m_EnvTexID, 0, null, null, 100f, new Vector4(1.5f, 1f, 1f, 0f));
-				DrawSystem360.DrawSystem.DrawModel(5, DrawSystem360.DrawSystem.ShaderPass.Map01, Matrix.Identity, 7, 0, null, null, 100f);
-				DrawSystem360.DrawSystem.DrawModel(5, DrawSystem360.DrawSystem.ShaderPass.Glare, Matrix.Identity, 0, 0, null, null, -1f);
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.SkyDome, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, Matrix.Identity, (int)Game1.TextureID.Sky01, 0, null, null, 100f);
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Wall, DrawSystem360.DrawSystem.ShaderPass.Reflect, Matrix.Identity, (int)Map.m_EnvTexID, 0, null, null, 100f, new Vector4(1.5f, 1f, 1f, 0f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map01, DrawSystem360.DrawSystem.ShaderPass.Map01, Matrix.Identity, (int)Game1.TextureID.Sand, 0, null, null, 100f);
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map01, DrawSystem360.DrawSystem.ShaderPass.Glare, Matrix.Identity, 0, 0, null, null, -1f);
 				Vector3 vector = new Vector3(220f, 137f, -609f);
 				vector.Normalize();
 				vector *= 300f;
@@ -391,19 +391,19 @@ namespace XboxMechShooter
 				{
 					if (Map.m_MonolithExist[i])
 					{
-						DrawSystem360.DrawSystem.DrawModel(13, DrawSystem360.DrawSystem.ShaderPass.Reflect, Map.m_Monolith[i], (int)Map.m_EnvTexID, 0, null, null, 2f, new Vector4(1.5f, 1f, 1f, 0f));
-						DrawSystem360.DrawSystem.DrawModel(13, DrawSystem360.DrawSystem.ShaderPass.Shadow, Map.m_Monolith[i], 0, 0, null, null, 2f);
+						DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Monolith, DrawSystem360.DrawSystem.ShaderPass.Reflect, Map.m_Monolith[i], (int)Map.m_EnvTexID, 0, null, null, 2f, new Vector4(1.5f, 1f, 1f, 0f));
+						DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Monolith, DrawSystem360.DrawSystem.ShaderPass.Shadow, Map.m_Monolith[i], 0, 0, null, null, 2f);
 					}
 				}
 				break;
 			}
 			case Map.MapID.Map02:
 			{
-				DrawSystem360.DrawSystem.DrawModel(8, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, Matrix.Identity, 8, 0, null, null, 100f, new Vector4(0.8f, 0.5f, 1f, 0f));
-				DrawSystem360.DrawSystem.DrawModel(10, DrawSystem360.DrawSystem.ShaderPass.Reflect, Matrix.Identity, (int)Map.m_EnvTexID, 0, null, null, 100f, new Vector4(0.95f, 1f, 0.5f, 0f));
-				DrawSystem360.DrawSystem.DrawModelColor(57, DrawSystem360.DrawSystem.ShaderPass.Water, Matrix.Identity, (int)Map.m_EnvTexID, 16, Map.m_Water.GetSurfaceTexture(), DrawSystem360.DrawSystem.GetTexture(15), 100f, new Vector4(Game1.GetRandom(0f, 1f), Game1.GetRandom(0f, 1f), 0f, 0f), new Vector3(0.85f, 0.92f, 1f));
-				DrawSystem360.DrawSystem.DrawModel(6, DrawSystem360.DrawSystem.ShaderPass.Map02, Matrix.Identity, 10, 11, null, null, 100f, new Vector4(0.75f, 1f, 1f, 0f));
-				DrawSystem360.DrawSystem.DrawModel(6, DrawSystem360.DrawSystem.ShaderPass.Glare, Matrix.Identity, 0, 0, null, null, -1f);
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.SkyDome, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, Matrix.Identity, (int)Game1.TextureID.Sky02, 0, null, null, 100f, new Vector4(0.8f, 0.5f, 1f, 0f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.WallWhite, DrawSystem360.DrawSystem.ShaderPass.Reflect, Matrix.Identity, (int)Map.m_EnvTexID, 0, null, null, 100f, new Vector4(0.95f, 1f, 0.5f, 0f));
+				DrawSystem360.DrawSystem.DrawModelColor((int)Game1.ModelID.Flat, DrawSystem360.DrawSystem.ShaderPass.Water, Matrix.Identity, (int)Map.m_EnvTexID, (int)Game1.TextureID.WaterMask, Map.m_Water.GetSurfaceTexture(), DrawSystem360.DrawSystem.GetTexture((int)Game1.TextureID.Noise2), 100f, new Vector4(Game1.GetRandom(0f, 1f), Game1.GetRandom(0f, 1f), 0f, 0f), new Vector3(0.85f, 0.92f, 1f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map02, DrawSystem360.DrawSystem.ShaderPass.Map02, Matrix.Identity, (int)Game1.TextureID.Grass, (int)Game1.TextureID.Cray, null, null, 100f, new Vector4(0.75f, 1f, 1f, 0f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map02, DrawSystem360.DrawSystem.ShaderPass.Glare, Matrix.Identity, 0, 0, null, null, -1f);
 				for (int j = 0; j < Map.m_Splash.Length; j++)
 				{
 					Map.m_Splash[j].Render();
@@ -412,14 +412,14 @@ namespace XboxMechShooter
 			}
 			case Map.MapID.Map03:
 			{
-				DrawSystem360.DrawSystem.DrawModel(7, DrawSystem360.DrawSystem.ShaderPass.Map03, Matrix.Identity, 0, 0, null, null, 100f, new Vector4(1f, 1f, 1f, 0f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map03, DrawSystem360.DrawSystem.ShaderPass.Map03, Matrix.Identity, 0, 0, null, null, 100f, new Vector4(1f, 1f, 1f, 0f));
 				Matrix world = Matrix.Identity;
 				world.M42 = 0.1f;
-				DrawSystem360.DrawSystem.DrawModel(7, DrawSystem360.DrawSystem.ShaderPass.Water, world, 14, 0, Map.m_Water.GetSurfaceTexture(), null, 100f, new Vector4(8f, Game1.GetRandom(0f, 1f), Game1.GetRandom(0f, 1f), 0.01f));
-				DrawSystem360.DrawSystem.DrawModel(11, DrawSystem360.DrawSystem.ShaderPass.GlareTexture, Matrix.Identity, 0, 0, null, null, 100f);
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map03, DrawSystem360.DrawSystem.ShaderPass.Water, world, (int)Game1.TextureID.Noise, 0, Map.m_Water.GetSurfaceTexture(), null, 100f, new Vector4(8f, Game1.GetRandom(0f, 1f), Game1.GetRandom(0f, 1f), 0.01f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Wall2, DrawSystem360.DrawSystem.ShaderPass.GlareTexture, Matrix.Identity, 0, 0, null, null, 100f);
 				float num = (float)Math.Sin((double)(Map.m_MapTimer * 3f)) * 0.1f;
 				Matrix world2 = Matrix.CreateFromYawPitchRoll(Map.m_MapTimer, num, 0f);
-				DrawSystem360.DrawSystem.DrawModel(8, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, world2, 12, 0, null, null, 100f, new Vector4(1.2f, 0.75f, 1f, 0f));
+				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.SkyDome, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, world2, (int)Game1.TextureID.Sky03, 0, null, null, 100f, new Vector4(1.2f, 0.75f, 1f, 0f));
 				break;
 			}
 			}
@@ -883,7 +883,7 @@ namespace XboxMechShooter
 				{
 					Matrix matrix = Matrix.CreateRotationY((float)Map.m_Item[i].Timer * 0.05f);
 					matrix.Translation = Map.m_Item[i].Pos + new Vector3(0f, 1f, 0f);
-					DrawSystem360.DrawSystem.DrawModel(48 + (int)Map.m_Item[i].ID - 1, DrawSystem360.DrawSystem.ShaderPass.MColor, matrix, (int)Map.GetEnvTexID(), 0, null, null, 1f);
+					DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.ItemTomahawk + (int)Map.m_Item[i].ID - 1, DrawSystem360.DrawSystem.ShaderPass.MColor, matrix, (int)Map.GetEnvTexID(), 0, null, null, 1f);
 				}
 			}
 		}

@@ -229,11 +229,11 @@ namespace XboxMechShooter
 			{
 				byte alpha = (byte)( (float)m_FadeCounter / m_FadeFrame * 255 );
 
-				DrawSystem.SetFade( 21, alpha );
+				DrawSystem.SetFade( (int)Game1.TextureID.UIWhite16, alpha );
 			}
 			else
 			{
-				DrawSystem.SetFade( 21, 0 );
+				DrawSystem.SetFade( (int)Game1.TextureID.UIWhite16, 0 );
 			}
 		}
 
@@ -659,7 +659,7 @@ namespace XboxMechShooter
 								{
 									m_GameData.Cleared[m_Stage + 3] = true;
 								}
-								if( m_Difficulty == Battle.EnumDifficulty.Hard && m_Stage == 2 )
+								if( m_Difficulty == Battle.EnumDifficulty.Hard && m_Stage == (int)Battle.Stage.Stage3 )
 								{
 									ChangeMode( Mode.Ending );
 								}
@@ -946,13 +946,13 @@ namespace XboxMechShooter
 			{
 			case Mode.Title:
 				{
-					DrawSystem.Sprite( 53, new Vector2( 128.0f, 128.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuTitle, new Vector2( 128.0f, 128.0f ), Color.White );
 
 					if( m_ModeTimer > 30 )
 					{
 						int alpha = (30 - (m_ModeTimer % 30)) * 8;
 						Color c = new Color( (byte)alpha, (byte)alpha, (byte)alpha );
-						DrawSystem.Sprite( 100, new Vector2( 512.0f, 640.0f ), c );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuPushStart, new Vector2( 512.0f, 640.0f ), c );
 					}
 				}
                 break;
@@ -971,15 +971,15 @@ namespace XboxMechShooter
 						{
 							c = Color.Gray;
 						}
-						DrawSystem.Sprite( 70 + i, new Vector2( 360.0f, 128.0f + i * 64 + 2.0f ), c );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuSingle + i, new Vector2( 360.0f, 128.0f + i * 64 + 2.0f ), c );
 					}
 
-					DrawSystem.Sprite( 67, new Vector2( 350.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-					DrawSystem.Sprite( 68, new Vector2( 906.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 350.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 906.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 
                     if (Guide.IsTrialMode)
                     {
-                        DrawSystem.Sprite(25, new Vector2(608.0f, 184.0f), Color.Red);
+                        DrawSystem.Sprite((int)Game1.TextureID.UITargetNG, new Vector2(608.0f, 184.0f), Color.Red);
                     }
 
 				}
@@ -989,8 +989,8 @@ namespace XboxMechShooter
 				{
 					DrawBG();
 
-					int[] modeArray		= new int[6]	{ 101,	102,	103,	101,	102,	103 };
-					int[] stageArray	= new int[6]	{ 106,	107, 	108, 	106,	107,	108 };
+					int[] modeArray		= new int[6]	{ (int)Game1.TextureID.MenuLevel1,	(int)Game1.TextureID.MenuLevel2,	(int)Game1.TextureID.MenuLevel3,	(int)Game1.TextureID.MenuLevel1,	(int)Game1.TextureID.MenuLevel2,	(int)Game1.TextureID.MenuLevel3 };
+					int[] stageArray	= new int[6]	{ (int)Game1.TextureID.MenuLevel1Image,	(int)Game1.TextureID.MenuLevel2Image, 	(int)Game1.TextureID.MenuLevel3Image, 	(int)Game1.TextureID.MenuLevel1Image,	(int)Game1.TextureID.MenuLevel2Image,	(int)Game1.TextureID.MenuLevel3Image };
 
 					bool b;
 					Color	c;
@@ -1008,11 +1008,11 @@ namespace XboxMechShooter
 					//矢印
 					if( m_Cursor > 0 )
 					{
-						DrawSystem.Sprite( 49, new Vector2( 256.0f, 160.0f ), m_CursorColor );
+						DrawSystem.Sprite( (int)Game1.TextureID.UIArrowL, new Vector2( 256.0f, 160.0f ), m_CursorColor );
 					}
 					if( m_Cursor < 5 )
 					{
-						DrawSystem.Sprite( 50, new Vector2( 928.0f, 160.0f ), m_CursorColor );
+						DrawSystem.Sprite( (int)Game1.TextureID.UIArrowR, new Vector2( 928.0f, 160.0f ), m_CursorColor );
 					}
 
 					//文字
@@ -1023,19 +1023,19 @@ namespace XboxMechShooter
 					else
 					{
 						DrawSystem.Sprite( modeArray[m_Cursor], new Vector2( 344.0f, 168.0f ), c );
-						DrawSystem.Sprite( 104, new Vector2( 664.0f, 168.0f ), c );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuLevelHard, new Vector2( 664.0f, 168.0f ), c );
 					}
 
 					DrawSystem.Sprite( stageArray[m_Cursor], new Vector2( 384.0f, 256.0f ), Color.White );
 
 					if( !b )
 					{
-						DrawSystem.Sprite( 25, new Vector2( 608.0f, 352.0f ), Color.Red );
+						DrawSystem.Sprite( (int)Game1.TextureID.UITargetNG, new Vector2( 608.0f, 352.0f ), Color.Red );
 					}
 
 					if( m_GameData.Cleared[m_Cursor] )
 					{
-						DrawSystem.Sprite( 105, new Vector2( 672.0f, 464.0f ), Color.LightGray );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuLevelCleared, new Vector2( 672.0f, 464.0f ), Color.LightGray );
 					}
 				}
 				break;
@@ -1061,15 +1061,15 @@ namespace XboxMechShooter
 
 			case Mode.Ending:
 				{
-					DrawSystem.Sprite( 110, new Vector2( 128.0f, 128.0f ), Color.White );
-					DrawSystem.Sprite( 95, new Vector2( 592.0f, 640.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.ResultBG, new Vector2( 128.0f, 128.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuNetworkErrorGuide, new Vector2( 592.0f, 640.0f ), Color.White );
 				}
 				break;
 
 			case Mode.HowTo:
 				{
-					DrawSystem.Sprite( 109, new Vector2( 64.0f, 128.0f ), Color.White );
-					DrawSystem.Sprite( 95, new Vector2( 592.0f, 640.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuControlHelp, new Vector2( 64.0f, 128.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuNetworkErrorGuide, new Vector2( 592.0f, 640.0f ), Color.White );
 				}
 				break;
 
@@ -1128,8 +1128,8 @@ namespace XboxMechShooter
 			case Mode.Error:
 				{
 					DrawBG();
-					DrawSystem.Sprite( 94, new Vector2( 384.0f, 128.0f ), Color.White );
-					DrawSystem.Sprite( 95, new Vector2( 592.0f, 640.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuNetworkError, new Vector2( 384.0f, 128.0f ), Color.White );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuNetworkErrorGuide, new Vector2( 592.0f, 640.0f ), Color.White );
 				}
                 break;
 
@@ -1210,7 +1210,7 @@ namespace XboxMechShooter
 
 		private static void DrawBG()
 		{
-			DrawSystem.Sprite( 54, new Vector2( 280.0f, 0.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuBG, new Vector2( 280.0f, 0.0f ), Color.White );
 		}
 
 		private static void DrawTime( Vector2 pos, int time, Color col )
@@ -1224,8 +1224,8 @@ namespace XboxMechShooter
 			DrawNumber( pos, sec, true, col );
 			DrawNumber( pos + new Vector2( 96,0.0f), msec, true, col );
 
-			DrawSystem.Sprite( 65, pos + new Vector2( -64,0.0f), col );
-			DrawSystem.Sprite( 65, pos + new Vector2( 32,0.0f), col );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuColon, pos + new Vector2( -64,0.0f), col );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuColon, pos + new Vector2( 32,0.0f), col );
 		}
 
 		private static void InitVSMenu()
@@ -1377,7 +1377,7 @@ namespace XboxMechShooter
 				{
 					c = Color.Gray;
 				}
-				DrawSystem.Sprite( 76 + i, new Vector2( 256.0f, 128.0f + i * 64 ), c );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCreateSession + i, new Vector2( 256.0f, 128.0f + i * 64 ), c );
 			}
 
 			if( m_Cursor == 2 )
@@ -1387,16 +1387,16 @@ namespace XboxMechShooter
 					c = Color.Gray;
 					c2 = Color.White;
 
-					DrawSystem.Sprite( 67, new Vector2( 838.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-					DrawSystem.Sprite( 68, new Vector2( 1006.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 838.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 1006.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 				}
 				else
 				{
 					c = Color.White;
 					c2 = Color.Gray;
 					
-					DrawSystem.Sprite( 67, new Vector2( 658.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-					DrawSystem.Sprite( 68, new Vector2( 826.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 658.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 826.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 				}
 			}
 			else
@@ -1413,12 +1413,12 @@ namespace XboxMechShooter
 				}
 			}
 
-			DrawSystem.Sprite( 82, new Vector2( 690.0f, 256.0f ), c );
-			DrawSystem.Sprite( 83, new Vector2( 870.0f, 256.0f ), c2 );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuSessionTypeLan, new Vector2( 690.0f, 256.0f ), c );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuSessionTypeLive, new Vector2( 870.0f, 256.0f ), c2 );
 
 			if( !Input.m_EnableLive )
 			{
-				DrawSystem.Sprite( 25, new Vector2( 902.0f, 248.0f ), Color.Red );
+				DrawSystem.Sprite( (int)Game1.TextureID.UITargetNG, new Vector2( 902.0f, 248.0f ), Color.Red );
 			}
 
 			if( m_Cursor == 3 )
@@ -1436,17 +1436,17 @@ namespace XboxMechShooter
 			{
 				if( m_VSStage == i )
 				{
-					DrawSystem.Sprite( 56 + i, new Vector2( 690.0f + i * 100, 320.0f ), c );
+					DrawSystem.Sprite( (int)Game1.TextureID.Menu1 + i, new Vector2( 690.0f + i * 100, 320.0f ), c );
 
 					if( m_Cursor == 3 )
 					{
-						DrawSystem.Sprite( 67, new Vector2( 658.0f + i * 100.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-						DrawSystem.Sprite( 68, new Vector2( 730.0f + i * 100.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 658.0f + i * 100.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 730.0f + i * 100.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 					}
 				}
 				else
 				{
-					DrawSystem.Sprite( 56 + i, new Vector2( 690.0f + i * 100, 320.0f ), c2 );
+					DrawSystem.Sprite( (int)Game1.TextureID.Menu1 + i, new Vector2( 690.0f + i * 100, 320.0f ), c2 );
 				}
 			}
 
@@ -1457,9 +1457,9 @@ namespace XboxMechShooter
 				c3		= new Color( (byte)255, (byte)32, (byte)32 );
 				c4		= new Color( (byte)255, (byte)255, (byte)32 );
 
-				DrawSystem.Sprite( 85, new Vector2( 690.0f + m_MyColor * 80.0f, 376.0f ), Color.White );
-				DrawSystem.Sprite( 67, new Vector2( 690.0f + m_MyColor * 80.0f - 24.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-				DrawSystem.Sprite( 68, new Vector2( 690.0f + m_MyColor * 80.0f + 64.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuColorWaku, new Vector2( 690.0f + m_MyColor * 80.0f, 376.0f ), Color.White );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 690.0f + m_MyColor * 80.0f - 24.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 690.0f + m_MyColor * 80.0f + 64.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 			}
 			else
 			{
@@ -1468,13 +1468,13 @@ namespace XboxMechShooter
 				c3		= new Color( (byte)128, (byte)16, (byte)16 );
 				c4		= new Color( (byte)128, (byte)128, (byte)16 );
 
-				DrawSystem.Sprite( 85, new Vector2( 690.0f + m_MyColor * 80.0f, 376.0f ), Color.Gray );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuColorWaku, new Vector2( 690.0f + m_MyColor * 80.0f, 376.0f ), Color.Gray );
 			}
 
-			DrawSystem.Sprite( 84, new Vector2( 690.0f, 376.0f ), c );
-			DrawSystem.Sprite( 84, new Vector2( 770.0f, 376.0f ), c2 );
-			DrawSystem.Sprite( 84, new Vector2( 850.0f, 376.0f ), c3 );
-			DrawSystem.Sprite( 84, new Vector2( 930.0f, 376.0f ), c4 );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuColor, new Vector2( 690.0f, 376.0f ), c );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuColor, new Vector2( 770.0f, 376.0f ), c2 );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuColor, new Vector2( 850.0f, 376.0f ), c3 );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuColor, new Vector2( 930.0f, 376.0f ), c4 );
 
 			if( m_Cursor == 5 )
 			{
@@ -1483,16 +1483,16 @@ namespace XboxMechShooter
 					c = Color.Gray;
 					c2 = Color.White;
 
-					DrawSystem.Sprite( 67, new Vector2( 838.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-					DrawSystem.Sprite( 68, new Vector2( 1006.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 838.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 1006.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 				}
 				else
 				{
 					c = Color.White;
 					c2 = Color.Gray;
 					
-					DrawSystem.Sprite( 67, new Vector2( 658.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-					DrawSystem.Sprite( 68, new Vector2( 826.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 658.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 826.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 				}
 			}
 			else
@@ -1509,13 +1509,13 @@ namespace XboxMechShooter
 				}
 			}
 
-			DrawSystem.Sprite( 86, new Vector2( 690.0f, 448.0f ), c );
-			DrawSystem.Sprite( 87, new Vector2( 870.0f, 448.0f ), c2 );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuItemOff, new Vector2( 690.0f, 448.0f ), c );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuItemOn, new Vector2( 870.0f, 448.0f ), c2 );
 
             if (m_Cursor < 2)
             {
-				DrawSystem.Sprite( 67, new Vector2( 224.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
-				DrawSystem.Sprite( 68, new Vector2( 700.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 224.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 700.0f, 128.0f + m_Cursor * 64.0f ), m_CursorColor );
 			}
 		}
 		
@@ -1548,7 +1548,7 @@ namespace XboxMechShooter
 
 		private static void RenderCreateSession()
 		{
-			DrawSystem.Sprite( 91, new Vector2( 480.0f, 128.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuCreating, new Vector2( 480.0f, 128.0f ), Color.White );
 		}
 
 		private static void InitSearchSession()
@@ -1576,7 +1576,7 @@ namespace XboxMechShooter
 
 		private static void RenderSearchSession()
 		{
-			DrawSystem.Sprite( 92, new Vector2( 480.0f, 128.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuSearching, new Vector2( 480.0f, 128.0f ), Color.White );
 		}
 
 		private static void InitSelectSession()
@@ -1622,9 +1622,9 @@ namespace XboxMechShooter
 			//もし１つ以上部屋立ってるなら
 			if( GameNet.GetNumSession() > 0 )
 			{
-				DrawSystem.Sprite( 88, new Vector2( 192.0f, 128.0f ), Color.White );
-				DrawSystem.Sprite( 79, new Vector2( 640.0f, 128.0f ), Color.White );
-				DrawSystem.Sprite( 81, new Vector2( 896.0f, 128.0f ), Color.White );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuHostName, new Vector2( 192.0f, 128.0f ), Color.White );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuStage, new Vector2( 640.0f, 128.0f ), Color.White );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuItem, new Vector2( 896.0f, 128.0f ), Color.White );
 
 				for( int i=0; i<GameNet.GetNumSession(); i++ )
 				{
@@ -1639,28 +1639,28 @@ namespace XboxMechShooter
 					}
 
 					float posY			= 192 + i * 80.0f;
-					DrawSystem.Sprite( 69, new Vector2( 192.0f, posY ), c );
+					DrawSystem.Sprite( (int)Game1.TextureID.MenuNamePlate, new Vector2( 192.0f, posY ), c );
 
-					DrawSystem.Sprite( 56 + GameNet.GetFindSession(i).Stage, new Vector2( 704.0f, posY + 8 ), c );
+					DrawSystem.Sprite( (int)Game1.TextureID.Menu1 + GameNet.GetFindSession(i).Stage, new Vector2( 704.0f, posY + 8 ), c );
 					if( GameNet.GetFindSession(i).ItemEnable )
 					{
-						DrawSystem.Sprite( 87, new Vector2( 896.0f, posY + 8.0f ), c );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuItemOn, new Vector2( 896.0f, posY + 8.0f ), c );
 					}
 					else
 					{
-						DrawSystem.Sprite( 86, new Vector2( 896.0f, posY + 8.0f ), c );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuItemOff, new Vector2( 896.0f, posY + 8.0f ), c );
 					}
 					DrawText.Draw( GameNet.GetFindSession(i).Gamertag, new Vector2( 204, posY + 12.0f ), c, 1.25f );
 				}
 
-				DrawSystem.Sprite( 67, new Vector2( 160.0f, 200.0f + m_Cursor * 80.0f ), m_CursorColor );
-				DrawSystem.Sprite( 68, new Vector2( 600.0f, 200.0f + m_Cursor * 80.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 160.0f, 200.0f + m_Cursor * 80.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 600.0f, 200.0f + m_Cursor * 80.0f ), m_CursorColor );
 			}
 			//もし１つも部屋立ってないなら
 			else
 			{
-				DrawSystem.Sprite( 98, new Vector2( 480.0f, 128.0f ), Color.White );
-				DrawSystem.Sprite( 95, new Vector2( 592.0f, 640.0f ), Color.White );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuNotFound, new Vector2( 480.0f, 128.0f ), Color.White );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuNetworkErrorGuide, new Vector2( 592.0f, 640.0f ), Color.White );
 			}
 		}
 
@@ -1689,7 +1689,7 @@ namespace XboxMechShooter
 
 		private static void RenderJoinSession()
 		{
-			DrawSystem.Sprite( 99, new Vector2( 480.0f, 128.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuJoining, new Vector2( 480.0f, 128.0f ), Color.White );
 		}
 
 		private static void InitLobby()
@@ -1773,7 +1773,7 @@ namespace XboxMechShooter
 
 			for( int i=0; i<max; i++ )
 			{
-				DrawSystem.Sprite( 55 + (num % 10), pos, col );
+				DrawSystem.Sprite( (int)Game1.TextureID.Menu0 + (num % 10), pos, col );
 				num		/= 10;
 				pos.X = pos.X - 28.0f;
 			}
@@ -1788,17 +1788,17 @@ namespace XboxMechShooter
 					Vector2 pos = new Vector2( 160.0f + i * 560.0f , 192.0f );
 					if( GameNet.GetGamer(i).IsReady )
 					{
-						DrawSystem.Sprite( 90, pos + new Vector2( 0.0f, -32.0f ), Color.White );
+						DrawSystem.Sprite( (int)Game1.TextureID.MenuReady, pos + new Vector2( 0.0f, -32.0f ), Color.White );
 					}
 					DrawText.Draw( GameNet.GetGamer(i).Gamertag, pos + new Vector2( 12.0f, 12.0f ), Color.White, 1.25f );
 				}
 			}
 
-			DrawSystem.Sprite( 69, new Vector2( 160.0f, 192.0f ), Color.White );
-			DrawSystem.Sprite( 69, new Vector2( 720.0f, 192.0f ), Color.White );
-			DrawSystem.Sprite( 89, new Vector2( 576.0f, 200.0f ), Color.White );
-			DrawSystem.Sprite( 66, new Vector2( 608.0f, 288.0f ), Color.White );
-			DrawSystem.Sprite( 93, new Vector2( 448.0f, 640.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuNamePlate, new Vector2( 160.0f, 192.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuNamePlate, new Vector2( 720.0f, 192.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuVS, new Vector2( 576.0f, 200.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuHyphen, new Vector2( 608.0f, 288.0f ), Color.White );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuLobbyGuide, new Vector2( 448.0f, 640.0f ), Color.White );
 
 			DrawNumber( new Vector2( 560.0f, 288.0f ), m_Win1P, false, Color.White );
 			DrawNumber( new Vector2( 720.0f, 288.0f ), m_Win2P, false, Color.White );
@@ -1908,9 +1908,9 @@ namespace XboxMechShooter
 
 		private static void RenderPauseMenu()
 		{
-			DrawSystem.SpriteRect( 21, new Rectangle( 0, 0, 1280, 720 ), new Color( (byte)0, (byte)0, (byte)0, (byte)128 ) );
+			DrawSystem.SpriteRect( (int)Game1.TextureID.UIWhite16, new Rectangle( 0, 0, 1280, 720 ), new Color( (byte)0, (byte)0, (byte)0, (byte)128 ) );
 
-			DrawSystem.SpriteRect( 109, new Rectangle( 208, 288, 864, 384 ), new Color( (byte)192, (byte)192, (byte)192, (byte)192 ) );
+			DrawSystem.SpriteRect( (int)Game1.TextureID.MenuControlHelp, new Rectangle( 208, 288, 864, 384 ), new Color( (byte)192, (byte)192, (byte)192, (byte)192 ) );
 
 			Color	c;
 			Color	c2;
@@ -1918,19 +1918,19 @@ namespace XboxMechShooter
 			{
 				c	= Color.White;
 				c2	= Color.Gray;
-				DrawSystem.Sprite( 67, new Vector2( 468.0f, 128.0f ), m_CursorColor );
-				DrawSystem.Sprite( 68, new Vector2( 788.0f, 128.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 468.0f, 128.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 788.0f, 128.0f ), m_CursorColor );
 			}
 			else
 			{
 				c	= Color.Gray;
 				c2	= Color.White;
-				DrawSystem.Sprite( 67, new Vector2( 468.0f, 192.0f ), m_CursorColor );
-				DrawSystem.Sprite( 68, new Vector2( 788.0f, 192.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorL, new Vector2( 468.0f, 192.0f ), m_CursorColor );
+				DrawSystem.Sprite( (int)Game1.TextureID.MenuCursorR, new Vector2( 788.0f, 192.0f ), m_CursorColor );
 			}
 
-			DrawSystem.Sprite( 96, new Vector2( 512.0f, 140.0f ), c );
-			DrawSystem.Sprite( 97, new Vector2( 512.0f, 204.0f ), c2 );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuResumeGame, new Vector2( 512.0f, 140.0f ), c );
+			DrawSystem.Sprite( (int)Game1.TextureID.MenuExitGame, new Vector2( 512.0f, 204.0f ), c2 );
 		}
 
 

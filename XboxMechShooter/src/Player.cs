@@ -141,13 +141,13 @@ public class Player{
     GetCameraPos(out m_CamTag, out m_CamPos);
 
     m_Frame = 0.0f;
-    m_MotionID = 0;
+    m_MotionID = (int)Game1.MotionID.Robo00Default;
     m_MotionTimerMax = 5;
     m_MotionTimer = m_MotionTimerMax;
     m_MotionLerpTimer = 0;
     m_MotionLoop = true;
     m_Posture = new Posture();
-    m_Posture.Initialize(Game1.m_BoneData[0]);
+    m_Posture.Initialize(Game1.m_BoneData[(int)Game1.BoneID.Robo00]);
 
     m_JumpSpeed = 0.0f;
     m_DashSpeed = Vector3.Zero;
@@ -281,8 +281,8 @@ public class Player{
 
     if(m_ControlType != ControlType.Network){
       if(m_ShotTimer > 0 && m_Mode == Mode.Run && m_TargetIndex != -1){
-        if(m_MotionID == 1)
-          m_MotionID = 2;
+        if(m_MotionID == (int)Game1.MotionID.Robo00Run)
+          m_MotionID = (int)Game1.MotionID.Robo00RunShot;
         if(m_ShotTimer < m_ShotTimerMax){
           m_BodyRotate = GameMath.CloseAngle(m_BodyRotate, m_CamDir, 0.25f);
         }else{
@@ -409,16 +409,16 @@ public class Player{
     if((m_NoDamageTimer&1) == 0){
       float flash = (float)(m_DamageFlash)/(float)(20);
       
-      DrawSystem.DrawModel(0, DrawSystem.ShaderPass.Motion, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.6f, v2, v3, flash), m_Posture.GetMatrixList());
-      DrawSystem.DrawModel(0, DrawSystem.ShaderPass.MotionShadow, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f), m_Posture.GetMatrixList());
+      DrawSystem.DrawModel((int)Game1.ModelID.Robo00, DrawSystem.ShaderPass.Motion, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.6f, v2, v3, flash), m_Posture.GetMatrixList());
+      DrawSystem.DrawModel((int)Game1.ModelID.Robo00, DrawSystem.ShaderPass.MotionShadow, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f), m_Posture.GetMatrixList());
 
       matrix = m_Posture.GetMatrix((int)JointID.Arm_l);
       if(m_LWeapon == LWeaponType.Tomahawk){
-        DrawSystem.DrawModel(2, DrawSystem.ShaderPass.MotionParts, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
-        DrawSystem.DrawModel(2, DrawSystem.ShaderPass.MotionPartsShadow, matrix, 0, 0, null, null, 1.0f);
+        DrawSystem.DrawModel((int)Game1.ModelID.LWeapon01, DrawSystem.ShaderPass.MotionParts, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
+        DrawSystem.DrawModel((int)Game1.ModelID.LWeapon01, DrawSystem.ShaderPass.MotionPartsShadow, matrix, 0, 0, null, null, 1.0f);
       }else{
-        DrawSystem.DrawModel(1, DrawSystem.ShaderPass.MotionParts, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
-        DrawSystem.DrawModel(1, DrawSystem.ShaderPass.MotionPartsShadow, matrix, 0, 0, null, null, 1.0f);
+        DrawSystem.DrawModel((int)Game1.ModelID.LWeapon00, DrawSystem.ShaderPass.MotionParts, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, flash));
+        DrawSystem.DrawModel((int)Game1.ModelID.LWeapon00, DrawSystem.ShaderPass.MotionPartsShadow, matrix, 0, 0, null, null, 1.0f);
       }
     }
 
@@ -427,14 +427,14 @@ public class Player{
       Matrix mshield = m_Posture.GetMatrix((int)JointID.Arm_r);
       mshield.Translation += (mshield.Up*0.065f)+(mshield.Backward*0.8175f);
       mshield = rot*mshield;
-      DrawSystem.DrawModel(3, DrawSystem.ShaderPass.Barrier, mshield, 0, 0, null, null, 1.0f, new Vector4((float)(m_FistDispTimer), 1.0f, 1.0f, 0.0f));
+      DrawSystem.DrawModel((int)Game1.ModelID.Fist, DrawSystem.ShaderPass.Barrier, mshield, 0, 0, null, null, 1.0f, new Vector4((float)(m_FistDispTimer), 1.0f, 1.0f, 0.0f));
     }
 
     if(m_LWeapon == LWeaponType.Hornet && m_LWeaponCount > 0){
       Matrix mH = m_Posture.GetMatrix((int)JointID.Breast);
       Matrix mnew = Matrix.CreateWorld(new Vector3(0.0f, 0.0f, 0.0f), mH.Backward, mH.Down);
       mnew.Translation = mH.Translation + (mH.Backward*0.3421f) + (mH.Down*0.65f);
-      DrawSystem.DrawModel(4, DrawSystem.ShaderPass.MotionParts, mnew, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, 0.0f));
+      DrawSystem.DrawModel((int)Game1.ModelID.Hornet, DrawSystem.ShaderPass.MotionParts, mnew, (int)Map.GetEnvTexID(), m_TextureID, null, null, 1.0f, new Vector4(1.6f, v2, v3, 0.0f));
     }
   }
 
@@ -496,13 +496,13 @@ public class Player{
   }
 
   public void SetPosData(Vector3 pos, float dir, int motid, float frame, int life, float bodyrot, int motlerp, int shot, int fist, int power){
-    if(motid == 1){
+    if(motid == (int)Game1.MotionID.Robo00Run){
       m_WaterHeight = 0.25f;
       m_WaterRadius = 8.0f;
-    }else if(motid == 6){
+    }else if(motid == (int)Game1.MotionID.Robo00Dash){
       m_WaterHeight = 0.5f;
       m_WaterRadius = 16.0f;
-    }else if(motid == 7){
+    }else if(motid == (int)Game1.MotionID.Robo00Brake){
       m_WaterHeight = 0.5f;
       m_WaterRadius = 16.0f;
       EffBrake(pos);
@@ -510,13 +510,13 @@ public class Player{
 
     if(motid != -1){
       if(motid != m_MotionID){
-        if(motid == 5){
+        if(motid == (int)Game1.MotionID.Robo00Land){
           Map.LandingEffect(pos);
           GameSound.Play("land", pos);
-        }else if(motid == 6){
+        }else if(motid == (int)Game1.MotionID.Robo00Dash){
           GameEffect.PlayerDash(pos);
           GameSound.Play("dash", pos);
-        }else if(motid == 4){
+        }else if(motid == (int)Game1.MotionID.Robo00Jump){
           m_WaterHeight = 0.5f;
           m_WaterRadius = 32.0f;
           GameSound.Play("jump", pos);
@@ -638,7 +638,7 @@ public class Player{
   }
 
   public bool IsJumpMode(){
-    if(m_MotionID == 4)
+    if(m_MotionID == (int)Game1.MotionID.Robo00Jump)
       return(true);
     else
       return(false);
@@ -833,7 +833,7 @@ public class Player{
     m_Posture.CalcMotionBlend(m_Frame, Game1.m_MotionData[m_MotionID], (float)(m_MotionTimer)/(float)(m_MotionTimerMax));
 
     if(m_ShotTimer > 0){
-      m_Posture.CalcMotionBlendHierarchy((int)JointID.Shoulder_r, 0.0f, Game1.m_MotionData[3], (float)(m_ShotTimer)/(float)(m_ShotTimerMax));
+      m_Posture.CalcMotionBlendHierarchy((int)JointID.Shoulder_r, 0.0f, Game1.m_MotionData[(int)Game1.MotionID.Robo00Shot], (float)(m_ShotTimer)/(float)(m_ShotTimerMax));
 
       Matrix invc = m_Posture.GetMotMatrix((int)JointID.Waist);
       float rotc = -(float)(Math.Asin(invc.Up.Z));
@@ -970,7 +970,7 @@ public class Player{
   }
 
   void ModeWait(){
-    m_MotionID = 0;
+    m_MotionID = (int)Game1.MotionID.Robo00Default;
     m_MotionLoop = true;
 
     if(m_ShotTimer != 0 && m_TargetIndex != -1){
@@ -1010,7 +1010,7 @@ public class Player{
   }
 
   void ModeRun(){
-    m_MotionID = 1;
+    m_MotionID = (int)Game1.MotionID.Robo00Run;
     m_MotionLoop = true;
     m_WaterHeight = 0.25f;
     m_WaterRadius = 8.0f;
@@ -1060,7 +1060,7 @@ public class Player{
   }
 
   void ModeJump(){
-    m_MotionID = 4;
+    m_MotionID = (int)Game1.MotionID.Robo00Jump;
     m_MotionLoop = false;
     m_WaterHeight = 0.0f;
     m_WaterRadius = 0.0f;
@@ -1097,7 +1097,7 @@ public class Player{
   }
 
   void ModeLand(){
-    m_MotionID = 5;
+    m_MotionID = (int)Game1.MotionID.Robo00Land;
     m_MotionLoop = false;
 
     if(m_ModeTimer++ > 5){
@@ -1108,7 +1108,7 @@ public class Player{
   }
 
   void ModeDash(){
-    m_MotionID = 6;
+    m_MotionID = (int)Game1.MotionID.Robo00Dash;
     m_MotionLoop = false;
     m_WaterHeight = 0.5f;
     m_WaterRadius = 16.0f;
@@ -1158,7 +1158,7 @@ public class Player{
   }
 
   void ModeBrake(){
-    m_MotionID = 7;
+    m_MotionID = (int)Game1.MotionID.Robo00Brake;
     m_MotionLoop = false;
     m_WaterHeight = 0.5f;
     m_WaterRadius = 16.0f;
@@ -1176,9 +1176,9 @@ public class Player{
 
   void ModeDashShot(){
     if(Battle.IsVSMode())
-      m_MotionID = 12;
+      m_MotionID = (int)Game1.MotionID.Robo00Weapon01;
     else
-      m_MotionID = 8;
+      m_MotionID = (int)Game1.MotionID.Robo00DashShot;
     m_MotionLoop = false;
     m_WaterHeight = 0.5f;
     m_WaterRadius = 16.0f;
@@ -1216,7 +1216,7 @@ public class Player{
   }
 
   void ModeAttack(){
-    m_MotionID = 10;
+    m_MotionID = (int)Game1.MotionID.Robo00Attack;
     m_MotionLoop = false;
     m_WaterHeight = 0.5f;
     m_WaterRadius = 16.0f;
@@ -1258,16 +1258,16 @@ public class Player{
   void ModeWeapon(){
     switch(m_LWeapon){
       case LWeaponType.Tomahawk:
-        m_MotionID = 11;
+        m_MotionID = (int)Game1.MotionID.Robo00Weapon00;
         break;
       case LWeaponType.Phalanx:
-        m_MotionID = 12;
+        m_MotionID = (int)Game1.MotionID.Robo00Weapon01;
         break;
       case LWeaponType.Hornet:
-        m_MotionID = 13;
+        m_MotionID = (int)Game1.MotionID.Robo00Weapon02;
         break;
       case LWeaponType.Bomb:
-        m_MotionID = 12;
+        m_MotionID = (int)Game1.MotionID.Robo00Weapon01;
         break;
     }
     m_MotionLoop = false;
@@ -1302,7 +1302,7 @@ public class Player{
   }
 
   void ModeDown(){
-    m_MotionID = 0;
+    m_MotionID = (int)Game1.MotionID.Robo00Default;
     m_MotionLoop = false;
 
     m_RagDoll.Update();
@@ -1349,7 +1349,7 @@ public class Player{
   }
 
   void ModeStand(){
-    m_MotionID = 0;
+    m_MotionID = (int)Game1.MotionID.Robo00Default;
     m_MotionLoop = false;
 
     if(--m_MotionLerpTimer < 1){
@@ -1668,7 +1668,7 @@ public class Player{
       m_DashEffPos[i] = pos1[i];
     }
 
-    if(m_MotionID == 6 || (m_MotionID == 10 && m_Frame < 20.0f)){
+    if(m_MotionID == (int)Game1.MotionID.Robo00Dash || (m_MotionID == (int)Game1.MotionID.Robo00Attack && m_Frame < 20.0f)){
       for(int i = 0; i < 2; i++){
         GameEffect.EmitParticle(4, pos1[i], new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), new Vector3(1.0f, 0.7f, 0.5f), new Vector3(0.0f, 0.0f, 0.0f), 128.0f, 96.0f, true);
         GameEffect.EmitParticle(4, pos1[i]+pos2[i]*0.25f, new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), new Vector3(1.0f, 0.7f, 0.5f), new Vector3(0.0f, 0.0f, 0.0f), 128.0f, 96.0f, true);

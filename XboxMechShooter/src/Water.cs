@@ -108,32 +108,32 @@ namespace XboxMechShooter
                 m_Effect.Parameters["texStream"].SetValue(m_StreamTex);
                 m_Effect.Parameters["texControl"].SetValue(m_ControlTex);
 
-                Process(graphics, m_Stream, 2);
+                Process(graphics, m_Stream, (int)Pass.ProcessStream);
                 m_StreamTex = m_Stream.GetTexture();
 
-                Process(graphics, m_Surface, 3);
+                Process(graphics, m_Surface, (int)Pass.ProcessSurface);
                 m_SurfaceTex = m_Surface.GetTexture();
 
-                Process(graphics, m_OutSurface, 5);
+                Process(graphics, m_OutSurface, (int)Pass.Copy);
                 m_OutSurfaceTex = m_OutSurface.GetTexture();
 
                 m_Effect.Parameters["texControl"].SetValue((Texture)null);
 
-                Control(graphics, m_Control, 4);
+                Control(graphics, m_Control, (int)Pass.PushSurface);
                 m_ControlTex = m_Control.GetTexture();
             }
             else
             {
-                Process(graphics, m_Stream, 0);
+                Process(graphics, m_Stream, (int)Pass.ResetStream);
                 m_StreamTex = m_Stream.GetTexture();
 
-                Process(graphics, m_Surface, 1);
+                Process(graphics, m_Surface, (int)Pass.ResetSurface);
                 m_SurfaceTex = m_Surface.GetTexture();
 
-                Process(graphics, m_OutSurface, 5);
+                Process(graphics, m_OutSurface, (int)Pass.Copy);
                 m_OutSurfaceTex = m_OutSurface.GetTexture();
 
-                Control(graphics, m_Control, 4);
+                Control(graphics, m_Control, (int)Pass.PushSurface);
                 m_ControlTex = m_Control.GetTexture();
             }
 
