@@ -71,10 +71,10 @@ namespace XboxMechShooter
             for (int i = 0; i < m_Leg.Length; i++)
             {
                 m_Leg[i] = new Leg();
-                Matrix m_Temp = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
-                m_Temp = m_Temp * m_Matrix;
-                m_Leg[i].Initialize(6, ((m_Temp.Translation + m_Temp.Forward * 10.0f)),
-                                    m_Temp.Forward, 2.0f, false);
+                Matrix mtx = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
+                mtx = mtx * m_Matrix;
+                m_Leg[i].Initialize(6, ((mtx.Translation + mtx.Forward * 10.0f)),
+                                    mtx.Forward, 2.0f, false);
             }
 
             m_Crawler = new Crawler[6];
@@ -142,8 +142,8 @@ namespace XboxMechShooter
             // Update Matrix
             Vector3 floatvec;
             {
-                Matrix m_Temp = Matrix.CreateRotationY(m_FloatPitch);
-                floatvec = m_Temp.Forward * 0.1f * ((float)Math.Cos(m_FloatAngle) + 1.0f) +
+                Matrix mtx = Matrix.CreateRotationY(m_FloatPitch);
+                floatvec = mtx.Forward * 0.1f * ((float)Math.Cos(m_FloatAngle) + 1.0f) +
                            new Vector3(0, 1.0f, 0);
             }
             m_Matrix = Matrix.CreateWorld(new Vector3(0, 0, 0), Matrix.CreateRotationY(m_Dir).Forward, floatvec);
@@ -184,45 +184,45 @@ namespace XboxMechShooter
             {
                 if (m_Mode < Mode.Revive)
                 {
-                    Matrix m_Temp = Matrix.CreateScale(1.0f, m_BodyScale, 1.0f) * m_Matrix;
+                    Matrix mtx = Matrix.CreateScale(1.0f, m_BodyScale, 1.0f) * m_Matrix;
                     // Body
                     DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                        m_Temp,
+                                                        mtx,
                                                         (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                         new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                     DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body,
                                                         DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                        m_Temp,
+                                                        mtx,
                                                         0, 0, null, null, -1);
                     if (m_Target[0].m_Exist)
                     {
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Core, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp,
+                                                            mtx,
                                                             (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                     }
                 }
                 else
                 {
-                    Matrix m_Temp = Matrix.CreateScale(m_BodyScale) * m_Matrix;
+                    Matrix mtx = Matrix.CreateScale(m_BodyScale) * m_Matrix;
                     // Body
                     DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body2, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                        m_Temp,
+                                                        mtx,
                                                         (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                         new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                     DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Body2,
                                                         DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                        m_Temp,
+                                                        mtx,
                                                         0, 0, null, null, -1);
                     if (m_Target[0].m_Exist)
                     {
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Core2, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp,
+                                                            mtx,
                                                             (int)Map.GetEnvTexID(), 0, null, null, -1,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, 0.0f));
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Core2,
                                                             DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                            m_Temp,
+                                                            mtx,
                                                             0, 0, null, null, -1);
                     }
                 }
@@ -315,9 +315,9 @@ namespace XboxMechShooter
             {
                 if (m_Mode < Mode.Revive)
                 {
-                    Matrix m_Temp = m_Matrix;
-                    m_Temp.Translation += m_Matrix.Down * 2.5f;
-                    if (GameMath.CheckLineVsCorn(pos0, pos1, m_Temp, 11.0f, 11.0f, out hitpos))
+                    Matrix mtx = m_Matrix;
+                    mtx.Translation += m_Matrix.Down * 2.5f;
+                    if (GameMath.CheckLineVsCorn(pos0, pos1, mtx, 11.0f, 11.0f, out hitpos))
                     {
                         pos1 = hitpos;
                         ret = true;
@@ -331,9 +331,9 @@ namespace XboxMechShooter
                         ret = true;
                     }
                     {
-                        Matrix m_Temp = Matrix.CreateRotationX(GameMath.PI);
-                        m_Temp = m_Temp * m_Matrix;
-                        if (GameMath.CheckLineVsCorn(pos0, pos1, m_Temp, 10.0f, 2.0f, out hitpos))
+                        Matrix mtx = Matrix.CreateRotationX(GameMath.PI);
+                        mtx = mtx * m_Matrix;
+                        if (GameMath.CheckLineVsCorn(pos0, pos1, mtx, 10.0f, 2.0f, out hitpos))
                         {
                             pos1 = hitpos;
                             ret = true;
@@ -479,8 +479,8 @@ namespace XboxMechShooter
             for (int i = 0; i < m_Leg.Length; i++)
             {
                 // Matrix
-                Matrix m_Temp = Matrix.CreateRotationY((float)i * GameMath.PI / 3.0f);
-                m_Temp *= m_Matrix;
+                Matrix mtx = Matrix.CreateRotationY((float)i * GameMath.PI / 3.0f);
+                mtx *= m_Matrix;
 
                 // Grav
                 Vector3 grav;
@@ -490,10 +490,10 @@ namespace XboxMechShooter
                 }
                 else
                 {
-                    grav = ((m_Temp.Forward * 0.03f) + new Vector3(0, -0.04f, 0));
+                    grav = ((mtx.Forward * 0.03f) + new Vector3(0, -0.04f, 0));
                 }
 
-                m_Leg[i].Update(m_EnableLegColi, m_Temp.Translation + m_Temp.Forward * 10, grav);
+                m_Leg[i].Update(m_EnableLegColi, mtx.Translation + mtx.Forward * 10, grav);
             }
         }
 
@@ -595,13 +595,13 @@ namespace XboxMechShooter
             for (int i = 0; i < m_Leg.Length; i++)
             {
                 // Matrix
-                Matrix m_Temp = Matrix.CreateRotationY((float)i * GameMath.PI / 3.0f);
-                m_Temp *= m_Matrix;
+                Matrix mtx = Matrix.CreateRotationY((float)i * GameMath.PI / 3.0f);
+                mtx *= m_Matrix;
 
                 // Grav
-                Vector3 grav = (m_Temp.Forward * (0.03f) + new Vector3(0, -0.04f, 0));
+                Vector3 grav = (mtx.Forward * (0.03f) + new Vector3(0, -0.04f, 0));
 
-                m_Leg[i].Update(m_EnableLegColi, m_Temp.Translation + m_Temp.Forward * 10, grav);
+                m_Leg[i].Update(m_EnableLegColi, mtx.Translation + mtx.Forward * 10, grav);
             }
         }
 
@@ -735,9 +735,9 @@ namespace XboxMechShooter
             if (m_ModeTimer < 120)
             {
                 float dist = Game1.GetRandom(40.0f, 60.0f);
-                Matrix m_Temp = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
-                Vector3 speed = m_Temp.Backward;
-                Vector3 src = m_Temp.Forward * dist + new Vector3(0, m_BodyHeight2, 0);
+                Matrix mtx = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
+                Vector3 speed = mtx.Backward;
+                Vector3 src = mtx.Forward * dist + new Vector3(0, m_BodyHeight2, 0);
                 int cnt = Game1.GetRandomInt(30, 40);
                 GameEffect.EmitBall(cnt, src, speed * dist / (float)cnt, new Vector3(0, 0, 0), new Vector3(1, 1, 1), new Vector3(1, 1, 1),
                                   0.1f, 1.0f, false);
@@ -760,10 +760,10 @@ namespace XboxMechShooter
                 for (int i = 0; i < m_Leg.Length; i++)
                 {
                     m_Leg[i] = new Leg();
-                    Matrix m_Temp = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
-                    m_Temp = m_Temp * m_Matrix;
-                    m_Leg[i].Initialize(6, ((m_Temp.Translation + m_Temp.Forward * 10.0f)),
-                                        m_Temp.Forward, 2.0f, true);
+                    Matrix mtx = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
+                    mtx = mtx * m_Matrix;
+                    m_Leg[i].Initialize(6, ((mtx.Translation + mtx.Forward * 10.0f)),
+                                        mtx.Forward, 2.0f, true);
 
                     // Emit
                     for (int j = 0; j < m_Leg[i].m_Pos.Length; j++)
@@ -810,13 +810,13 @@ namespace XboxMechShooter
             {
                 m_Leg[i].SetTargetEnable(true);
 
-                Matrix m_Temp = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
-                m_Temp = m_Temp * m_Matrix;
+                Matrix mtx = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
+                mtx = mtx * m_Matrix;
 
                 // Grav
-                Vector3 grav = (m_Temp.Forward * (0.03f) + new Vector3(0, 0.04f, 0));
+                Vector3 grav = (mtx.Forward * (0.03f) + new Vector3(0, 0.04f, 0));
 
-                m_Leg[i].Update(false, m_Temp.Translation + m_Temp.Forward * 10, grav);
+                m_Leg[i].Update(false, mtx.Translation + mtx.Forward * 10, grav);
             }
 
             // Fire
@@ -904,14 +904,14 @@ namespace XboxMechShooter
             for (int i = 0; i < m_Leg.Length; i++)
             {
                 float pitch = val + GameMath.PI * i / 3.0f;
-                Matrix m_Temp = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
-                m_Temp = m_Temp * m_Matrix;
+                Matrix mtx = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
+                mtx = mtx * m_Matrix;
                 if (m_DefenseLeg == i)
                 {
                     // Defense
                     Vector3 dirp = Battle.GetCurrentPlayer().GetHitPos() - m_Target[0].m_Pos;
                     dirp.Normalize();
-                    dirp = GameMath.RotateVector(m_Temp.Forward, dirp, GameMath.PI / 6.0f);
+                    dirp = GameMath.RotateVector(mtx.Forward, dirp, GameMath.PI / 6.0f);
                     Vector3 target = m_Target[0].m_Pos + dirp * (20.0f + (float)Math.Cos(pitch * 2.0f) * 2.0f);
                     target.Y += (float)Math.Sin(pitch);
                     m_Leg[i].SetTargetPos(target);
@@ -921,8 +921,8 @@ namespace XboxMechShooter
                     // Float
                     float dist = 20.0f + (float)Math.Cos(pitch * 2.0f) * 4.0f;
                     float height = 10.0f + (float)Math.Sin(pitch) * 3.0f;
-                    Vector3 target = (m_Temp.Translation + m_Temp.Forward * dist +
-                                     m_Temp.Up * height);
+                    Vector3 target = (mtx.Translation + mtx.Forward * dist +
+                                     mtx.Up * height);
                     m_Leg[i].SetTargetPos(target);
                 }
             }
@@ -936,14 +936,14 @@ namespace XboxMechShooter
             for (int i = 0; i < m_Leg.Length; i++)
             {
                 float pitch = val + GameMath.PI * i / 3.0f;
-                Matrix m_Temp = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
-                m_Temp = m_Temp * m_Matrix;
+                Matrix mtx = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
+                mtx = mtx * m_Matrix;
 
                 // Float
                 float dist = 24.0f + (float)Math.Cos(pitch * 2.0f) * 4.0f;
                 float height = -8.0f - (float)Math.Sin(pitch) * 3.0f;
-                Vector3 target = (m_Temp.Translation + m_Temp.Forward * dist +
-                                  m_Temp.Up * height);
+                Vector3 target = (mtx.Translation + mtx.Forward * dist +
+                                  mtx.Up * height);
                 m_Leg[i].SetTargetPos(target);
             }
         }
@@ -958,9 +958,9 @@ namespace XboxMechShooter
             dirp.Normalize();
             for (int i = 0; i < m_Leg.Length; i++)
             {
-                Matrix m_Temp = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
-                m_Temp = m_Temp * m_Matrix;
-                float t = Vector3.Dot(dirp, m_Temp.Forward);
+                Matrix mtx = Matrix.CreateRotationY(((float)i) * GameMath.PI / 3.0f);
+                mtx = mtx * m_Matrix;
+                float t = Vector3.Dot(dirp, mtx.Forward);
                 if (m_DefenseLeg < 0 || t > val)
                 {
                     m_DefenseLeg = i;
@@ -1049,16 +1049,16 @@ namespace XboxMechShooter
         {
             for (int i = 0; i < num; i++)
             {
-                Matrix m_Temp = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
-                Vector3 speed = m_Temp.Forward * Game1.GetRandom(0.25f, 0.75f) * power;
+                Matrix mtx = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
+                Vector3 speed = mtx.Forward * Game1.GetRandom(0.25f, 0.75f) * power;
                 Vector3 yp = speed;
                 speed.Y = Game1.GetRandom(0.25f, 1.0f) * power;
                 yp.Normalize();
                 Map.EmitSplash(Game1.GetRandomInt(40, 60), m_Pos + yp * Game1.GetRandom(0.0f, 5.0f) +
                     new Vector3(0, Game1.GetRandom(-2.0f, 0.0f), 0), speed, new Vector3(0, -0.05f, 0),
                     Game1.GetRandom(1024.0f, 2048.0f), 512.0f);
-                m_Temp = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
-                speed = m_Temp.Forward * Game1.GetRandom(0.25f, 0.75f) * power;
+                mtx = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
+                speed = mtx.Forward * Game1.GetRandom(0.25f, 0.75f) * power;
                 yp = speed;
                 speed.Y = Game1.GetRandom(0.25f, 1.0f) * power;
                 yp.Normalize();
@@ -1348,38 +1348,38 @@ namespace XboxMechShooter
                 {
                     // Direction & UpVector
                     Vector3 dirp = m_Pos[i + 1] - m_Pos[i];
-                    Matrix m_Temp = Matrix.CreateWorld(new Vector3(0, 0, 0),
+                    Matrix mtx = Matrix.CreateWorld(new Vector3(0, 0, 0),
                                                         dirp, upvec);
-                    m_Temp.Translation = m_Pos[i];
-                    upvec = m_Temp.Up;
+                    mtx.Translation = m_Pos[i];
+                    upvec = mtx.Up;
 
                     // Draw
                     if (i == m_Pos.Length - 2)
                     {
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg2, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
+                                                            mtx, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg2, DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                            m_Temp,
+                                                            mtx,
                                                             0, 0, null, null, 5.0f);
                         if (m_DrawCore)
                         {
                             DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02LegCore, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                                m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
+                                                                mtx, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                                 new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         }
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
+                                                            mtx, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                            m_Temp,
+                                                            mtx,
                                                             0, 0, null, null, 5.0f);
                         // Fire Effect
                         if (m_AttackBright > 0.01f)
                         {
-                            Matrix m_Temp2 = Matrix.CreateRotationZ(m_AttackAngle) * m_Temp;
+                            Matrix mtx2 = Matrix.CreateRotationZ(m_AttackAngle) * mtx;
                             DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Attack, DrawSystem360.DrawSystem.ShaderPass.LightTex,
-                                                                m_Temp2,
+                                                                mtx2,
                                                                 0, 0, null, null, 5.0f,
                                                                 new Vector4(m_AttackBright, 1.0f, 1.0f, 0.0f));
                         }
@@ -1387,25 +1387,25 @@ namespace XboxMechShooter
                     else if (i == 0)
                     {
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg3, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
+                                                            mtx, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg3, DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                            m_Temp,
+                                                            mtx,
                                                             0, 0, null, null, 5.0f);
                     }
                     else
                     {
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
+                                                            mtx, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Leg, DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                            m_Temp,
+                                                            mtx,
                                                             0, 0, null, null, 5.0f);
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.TransRainbow,
-                                                            m_Temp, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
+                                                            mtx, (int)Map.GetEnvTexID(), 0, null, null, 5.0f,
                                                             new Vector4(m_RainbowVal, 1.0f, 1.0f, m_Flash[i]));
                         DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Boss02Joint, DrawSystem360.DrawSystem.ShaderPass.Edge,
-                                                            m_Temp,
+                                                            mtx,
                                                             0, 0, null, null, 5.0f);
                     }
                 }
@@ -1632,10 +1632,10 @@ namespace XboxMechShooter
                         {
                             for (int i = 0; i < 4; i++)
                             {
-                                Matrix m_Temp = Matrix.CreateFromYawPitchRoll(Game1.GetRandom(0.0f, GameMath.PI * 2.0f),
+                                Matrix mtx = Matrix.CreateFromYawPitchRoll(Game1.GetRandom(0.0f, GameMath.PI * 2.0f),
                                     Game1.GetRandom(0.0f, GameMath.PI * 2.0f), 0);
                                 int c = Game1.GetRandomInt(20, 30);
-                                Vector3 p0 = m_Temp.Forward;
+                                Vector3 p0 = mtx.Forward;
                                 GameEffect.EmitParticle(c, m_Pos + p0 * 8.0f, p0 * (-Game1.GetRandom(4.0f, 6.0f)) / (float)c,
                                     new Vector3(0, 0, 0), new Vector3(0, 0, 0), new Vector3(0.3f, 0.1f, 0.2f), 32.0f,
                                     Game1.GetRandom(256.0f, 512.0f), true);
@@ -1732,9 +1732,9 @@ namespace XboxMechShooter
                         // Effect
                         for (int i = 0; i < 32; i++)
                         {
-                            Matrix m_Temp = Matrix.CreateFromYawPitchRoll(Game1.GetRandom(0, GameMath.PI * 2.0f),
+                            Matrix mtx = Matrix.CreateFromYawPitchRoll(Game1.GetRandom(0, GameMath.PI * 2.0f),
                                 Game1.GetRandom(0.2f, GameMath.PI * 0.5f), 0);
-                            Vector3 dirp = m_Temp.Forward * Game1.GetRandom(0.25f, 0.75f);
+                            Vector3 dirp = mtx.Forward * Game1.GetRandom(0.25f, 0.75f);
                             Map.EmitSplash(30, Pos, dirp, new Vector3(0, -0.05f, 0), new Vector3(1, 1, 1), 
                                 1024, 256);
                         }
@@ -1742,9 +1742,9 @@ namespace XboxMechShooter
                         // Debris
                         for (int i = 0; i < 8; i++)
                         {
-                            Matrix m_Temp = Matrix.CreateFromYawPitchRoll(Game1.GetRandom(0, GameMath.PI * 2.0f),
+                            Matrix mtx = Matrix.CreateFromYawPitchRoll(Game1.GetRandom(0, GameMath.PI * 2.0f),
                                 Game1.GetRandom(0.2f, 0.8f), 0);
-                            Vector3 dirp = m_Temp.Forward * Game1.GetRandom(0.25f, 0.75f);
+                            Vector3 dirp = mtx.Forward * Game1.GetRandom(0.25f, 0.75f);
                             BulletManager.Fire(BulletManager.BulletType.Boss2Extra, -1, Pos, dirp, Game1.GetRandom(0.5f, 1.0f), -1);
                         }
                        

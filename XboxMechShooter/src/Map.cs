@@ -104,16 +104,16 @@ namespace XboxMechShooter
 				{
 					return;
 				}
-				float num = (float)this.m_Life / (float)this.m_LifeMax;
+				float t = (float)this.m_Life / (float)this.m_LifeMax;
 				if (!this.m_Wave)
 				{
-					float scale = this.m_Scale0 * num + this.m_Scale1 * (1f - num);
+					float scale = this.m_Scale0 * t + this.m_Scale1 * (1f - t);
 					DrawSystem360.Particle.DrawSplash(this.m_Pos, this.m_Color, scale);
 					return;
 				}
-				Matrix matrix = Matrix.CreateScale((1.5f - num) * this.m_Scale0 * 0.001f);
+				Matrix matrix = Matrix.CreateScale((1.5f - t) * this.m_Scale0 * 0.001f);
 				matrix.Translation = this.m_Pos;
-				DrawSystem360.Particle.DrawQuad(matrix, new Vector3(1f, 1f, 1f) * num * 0.3f);
+				DrawSystem360.Particle.DrawQuad(matrix, new Vector3(1f, 1f, 1f) * t * 0.3f);
 			}
 
 			public bool IsExist()
@@ -190,9 +190,9 @@ namespace XboxMechShooter
 			case Map.MapID.Map01:
 			{
 				DrawSystem360.DrawSystem.SetColorAdj(1.2f, 0.6f, 1.4f, 1f);
-				Vector3 vector = new Vector3(-220f, -380f, 609f);
-				vector.Normalize();
-				DrawSystem360.DrawSystem.SetLight(vector.X, vector.Y, vector.Z);
+				Vector3 lightdir = new Vector3(-220f, -380f, 609f);
+				lightdir.Normalize();
+				DrawSystem360.DrawSystem.SetLight(lightdir.X, lightdir.Y, lightdir.Z);
 				DrawSystem360.DrawSystem.SetStarColor(1f, 0.8f, 0.6f, 1f);
 				DrawSystem360.DrawSystem.SetGlareParam(256f, 0.2f, 1f, 0f);
 				Map.m_EnvTexID = Game1.TextureID.Env01;
@@ -230,20 +230,20 @@ namespace XboxMechShooter
 					Map.m_HeightMap[i, j] = 0f;
 				}
 			}
-			Vector3[] array = new Vector3[model.Meshes[0].MeshParts[0].NumVertices];
-			model.Meshes[0].VertexBuffer.GetData<Vector3>(0, array, 0, model.Meshes[0].MeshParts[0].NumVertices, model.Meshes[0].MeshParts[0].VertexStride);
-			for (int k = 0; k < array.Length; k++)
+			Vector3[] vtx = new Vector3[model.Meshes[0].MeshParts[0].NumVertices];
+			model.Meshes[0].VertexBuffer.GetData<Vector3>(0, vtx, 0, model.Meshes[0].MeshParts[0].NumVertices, model.Meshes[0].MeshParts[0].VertexStride);
+			for (int k = 0; k < vtx.Length; k++)
 			{
-				int num = (int)((array[k].X + 64f) / 4f);
-				int num2 = (int)((array[k].Z + 64f) / 4f);
-				Map.m_HeightMap[num, num2] = array[k].Y;
+				int ix = (int)((vtx[k].X + 64f) / 4f);
+				int iz = (int)((vtx[k].Z + 64f) / 4f);
+				Map.m_HeightMap[ix, iz] = vtx[k].Y;
 			}
 			switch (Map.m_MapID)
 			{
 			default:
 			case Map.MapID.Map01:
 			{
-				float[] array2 = new float[]
+				float[] monolith = new float[]
 				{
 					2.839908f,
 					0.2969158f,
@@ -299,9 +299,9 @@ namespace XboxMechShooter
 				for (int l = 0; l < Map.m_Monolith.Length; l++)
 				{
 					Map.m_MonolithExist[l] = true;
-					Map.m_Monolith[l] = Matrix.CreateFromYawPitchRoll(array2[l * 6], array2[l * 6 + 1], array2[l * 6 + 2]);
-					Vector3 vector3 = new Vector3(array2[l * 6 + 3], array2[l * 6 + 4], array2[l * 6 + 5]);
-					Map.m_Monolith[l].Translation = vector3 + Map.m_Monolith[l].Up;
+					Map.m_Monolith[l] = Matrix.CreateFromYawPitchRoll(monolith[l * 6], monolith[l * 6 + 1], monolith[l * 6 + 2]);
+					Vector3 mpos = new Vector3(monolith[l * 6 + 3], monolith[l * 6 + 4], monolith[l * 6 + 5]);
+					Map.m_Monolith[l].Translation = mpos + Map.m_Monolith[l].Up;
 				}
 				break;
 			}
@@ -383,10 +383,10 @@ namespace XboxMechShooter
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Wall, DrawSystem360.DrawSystem.ShaderPass.Reflect, Matrix.Identity, (int)Map.m_EnvTexID, 0, null, null, 100f, new Vector4(1.5f, 1f, 1f, 0f));
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map01, DrawSystem360.DrawSystem.ShaderPass.Map01, Matrix.Identity, (int)Game1.TextureID.Sand, 0, null, null, 100f);
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map01, DrawSystem360.DrawSystem.ShaderPass.Glare, Matrix.Identity, 0, 0, null, null, -1f);
-				Vector3 vector = new Vector3(220f, 137f, -609f);
-				vector.Normalize();
-				vector *= 300f;
-				DrawSystem360.Particle.DrawGlare(vector, new Vector3(4f, 2.6f, 2.4f), 7000f);
+				Vector3 sunpos = new Vector3(220f, 137f, -609f);
+				sunpos.Normalize();
+				sunpos *= 300f;
+				DrawSystem360.Particle.DrawGlare(sunpos, new Vector3(4f, 2.6f, 2.4f), 7000f);
 				for (int i = 0; i < Map.m_Monolith.Length; i++)
 				{
 					if (Map.m_MonolithExist[i])
@@ -417,8 +417,8 @@ namespace XboxMechShooter
 				world.M42 = 0.1f;
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map03, DrawSystem360.DrawSystem.ShaderPass.Water, world, (int)Game1.TextureID.Noise, 0, Map.m_Water.GetSurfaceTexture(), null, 100f, new Vector4(8f, Game1.GetRandom(0f, 1f), Game1.GetRandom(0f, 1f), 0.01f));
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Wall2, DrawSystem360.DrawSystem.ShaderPass.GlareTexture, Matrix.Identity, 0, 0, null, null, 100f);
-				float num = (float)Math.Sin((double)(Map.m_MapTimer * 3f)) * 0.1f;
-				Matrix world2 = Matrix.CreateFromYawPitchRoll(Map.m_MapTimer, num, 0f);
+				float pitch = (float)Math.Sin((double)(Map.m_MapTimer * 3f)) * 0.1f;
+				Matrix world2 = Matrix.CreateFromYawPitchRoll(Map.m_MapTimer, pitch, 0f);
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.SkyDome, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, world2, (int)Game1.TextureID.Sky03, 0, null, null, 100f, new Vector4(1.2f, 0.75f, 1f, 0f));
 				break;
 			}
@@ -447,41 +447,41 @@ namespace XboxMechShooter
 
 		public static float GetHeight(float x, float z)
 		{
-			float num = (x + 64f) / 4f;
-			float num2 = (z + 64f) / 4f;
-			int num3 = (int)num;
-			int num4 = (int)num2;
-			float num5 = num - (float)num3;
-			float num6 = num2 - (float)num4;
-			if (num3 < 0 || num3 > 31 || num4 < 0 || num4 > 31)
+			float gx = (x + 64f) / 4f;
+			float gz = (z + 64f) / 4f;
+			int ix = (int)gx;
+			int iz = (int)gz;
+			float dx = gx - (float)ix;
+			float dz = gz - (float)iz;
+			if (ix < 0 || ix > 31 || iz < 0 || iz > 31)
 			{
 				return 0f;
 			}
-			float num7 = Map.m_HeightMap[num3, num4];
-			float num8 = Map.m_HeightMap[num3, num4 + 1];
-			float num9 = Map.m_HeightMap[num3 + 1, num4];
-			float num10 = Map.m_HeightMap[num3 + 1, num4 + 1];
-			num7 = num7 * (1f - num6) + num8 * num6;
-			num9 = num9 * (1f - num6) + num10 * num6;
-			return num7 * (1f - num5) + num9 * num5;
+			float h00 = Map.m_HeightMap[ix, iz];
+			float h01 = Map.m_HeightMap[ix, iz + 1];
+			float h10 = Map.m_HeightMap[ix + 1, iz];
+			float h11 = Map.m_HeightMap[ix + 1, iz + 1];
+			h00 = h00 * (1f - dz) + h01 * dz;
+			h10 = h10 * (1f - dz) + h11 * dz;
+			return h00 * (1f - dx) + h10 * dx;
 		}
 
 		public static Vector3 GetNormal(float x, float z)
 		{
-			float num = (x + 64f) / 4f;
-			float num2 = (z + 64f) / 4f;
-			int num3 = (int)num;
-			int num4 = (int)num2;
-			if (num3 < 0 || num3 > 31 || num4 < 0 || num4 > 31)
+			float gx = (x + 64f) / 4f;
+			float gz = (z + 64f) / 4f;
+			int ix = (int)gx;
+			int iz = (int)gz;
+			if (ix < 0 || ix > 31 || iz < 0 || iz > 31)
 			{
 				return new Vector3(0f, 1f, 0f);
 			}
-			float num5 = Map.m_HeightMap[num3, num4];
-			float num6 = Map.m_HeightMap[num3, num4 + 1];
-			float num7 = Map.m_HeightMap[num3 + 1, num4];
-			Vector3 vector = new Vector3(4f, num7 - num5, 0f);
-			Vector3 vector2 = new Vector3(0f, num6 - num5, 4f);
-			Vector3 result = Vector3.Cross(vector2, vector);
+			float h00 = Map.m_HeightMap[ix, iz];
+			float h01 = Map.m_HeightMap[ix, iz + 1];
+			float h10 = Map.m_HeightMap[ix + 1, iz];
+			Vector3 vecx = new Vector3(4f, h10 - h00, 0f);
+			Vector3 vecz = new Vector3(0f, h01 - h00, 4f);
+			Vector3 result = Vector3.Cross(vecz, vecx);
 			result.Normalize();
 			return result;
 		}
@@ -524,14 +524,14 @@ namespace XboxMechShooter
 				{
 					if (Map.m_MonolithExist[i])
 					{
-						Vector3 vector = newpos - Map.m_Monolith[i].Translation;
-						float num = vector.Length();
-						if (num < radius + 0.5f)
+						Vector3 vec = newpos - Map.m_Monolith[i].Translation;
+						float dist = vec.Length();
+						if (dist < radius + 0.5f)
 						{
-							vector.Normalize();
-							vector *= radius + 0.5f - num;
-							vector.Y = 0f;
-							newpos += vector;
+							vec.Normalize();
+							vec *= radius + 0.5f - dist;
+							vec.Y = 0f;
+							newpos += vec;
 							result = true;
 						}
 					}
@@ -567,15 +567,15 @@ namespace XboxMechShooter
 			}
 			for (int i = 0; i < 4; i++)
 			{
-				Vector3 vector = Map.m_WallVtx[i * 2];
-				vector.Normalize();
-				vector = Map.m_WallVtx[i * 2] - vector * radius;
-				Vector3 value = new Vector3(newpos.X - vector.X, 0f, newpos.Z - vector.Z);
-				Vector3 value2 = Vector3.Cross(value, Map.m_WallVec[i]);
-				if (value2.Y >= 0f)
+				Vector3 corner = Map.m_WallVtx[i * 2];
+				corner.Normalize();
+				corner = Map.m_WallVtx[i * 2] - corner * radius;
+				Vector3 rel = new Vector3(newpos.X - corner.X, 0f, newpos.Z - corner.Z);
+				Vector3 cross = Vector3.Cross(rel, Map.m_WallVec[i]);
+				if (cross.Y >= 0f)
 				{
-					float num = Vector3.Dot(value, Map.m_WallVec[i]);
-					Vector3 vector2 = vector + Map.m_WallVec[i] * num;
+					float along = Vector3.Dot(rel, Map.m_WallVec[i]);
+					Vector3 vector2 = corner + Map.m_WallVec[i] * along;
 					newpos = vector2;
 					newpos.Y = pos.Y;
 					result = true;
@@ -598,39 +598,39 @@ namespace XboxMechShooter
 				return;
 			}
 			Map.m_Water.SetWave(pos.X, pos.Z, height, radius);
-			Vector3 vector = pos - Map.m_OldPos[idx];
-			vector.Y = 0f;
-			float num = vector.Length();
-			if (height > 0.7f && num > 0.15f)
+			Vector3 move = pos - Map.m_OldPos[idx];
+			move.Y = 0f;
+			float movelen = move.Length();
+			if (height > 0.7f && movelen > 0.15f)
 			{
 				if (Map.m_SplashInterval[idx] > 0f)
 				{
-					Map.m_SplashInterval[idx] -= num;
+					Map.m_SplashInterval[idx] -= movelen;
 				}
 				else
 				{
 					GameSound.Play("watermove", pos);
 					Map.m_SplashInterval[idx] = 2f;
 				}
-				int num2 = 16 + (int)((height - 0.7f) * 100f);
-				float num3 = num * 0.25f + 0.2f;
-				Matrix m = Matrix.CreateWorld(new Vector3(0f, 0f, 0f), vector, new Vector3(0f, 1f, 0f));
-				for (int i = 0; i < num2; i++)
+				int count = 16 + (int)((height - 0.7f) * 100f);
+				float speed = movelen * 0.25f + 0.2f;
+				Matrix m = Matrix.CreateWorld(new Vector3(0f, 0f, 0f), move, new Vector3(0f, 1f, 0f));
+				for (int i = 0; i < count; i++)
 				{
 					Matrix matrix = Matrix.CreateRotationY(Game1.GetRandom(-1.5f, 1.5f));
 					matrix *= m;
-					Vector3 vector2 = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * num3;
-					Vector3 vector3 = vector2;
-					vector2.Y = Game1.GetRandom(0.25f, 1f) * num3;
-					vector3.Normalize();
-					Map.EmitSplash(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * vector3 * radius / 20f, vector2, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(256f, 512f), 32f);
+					Vector3 spd = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * speed;
+					Vector3 dir = spd;
+					spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+					dir.Normalize();
+					Map.EmitSplash(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * dir * radius / 20f, spd, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(256f, 512f), 32f);
 					matrix = Matrix.CreateRotationY(Game1.GetRandom(-1.5f, 1.5f));
 					matrix *= m;
-					vector2 = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * num3;
-					vector3 = vector2;
-					vector2.Y = Game1.GetRandom(0.25f, 1f) * num3;
-					vector3.Normalize();
-					GameEffect.EmitParticle(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * vector3 * radius / 20f, vector2, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(32f, 128f), 16f, false);
+					spd = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * speed;
+					dir = spd;
+					spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+					dir.Normalize();
+					GameEffect.EmitParticle(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * dir * radius / 20f, spd, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(32f, 128f), 16f, false);
 				}
 			}
 			else
@@ -646,42 +646,42 @@ namespace XboxMechShooter
 			{
 				return;
 			}
-			float num = 0.5f;
+			float speed = 0.5f;
 			for (int i = 0; i < 256; i++)
 			{
 				Matrix matrix = Matrix.CreateRotationY(Game1.GetRandom(0f, GameMath.PI * 2f));
-				Vector3 vector = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * num;
-				Vector3 vector2 = vector;
-				vector.Y = Game1.GetRandom(0.25f, 1f) * num;
-				vector2.Normalize();
-				Map.EmitSplash(Game1.GetRandomInt(20, 30), pos + vector2 * 0.5f, vector, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(256f, 512f), 32f);
+				Vector3 spd = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * speed;
+				Vector3 dir = spd;
+				spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+				dir.Normalize();
+				Map.EmitSplash(Game1.GetRandomInt(20, 30), pos + dir * 0.5f, spd, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(256f, 512f), 32f);
 				matrix = Matrix.CreateRotationY(Game1.GetRandom(0f, GameMath.PI * 2f));
-				vector = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * num;
-				vector2 = vector;
-				vector.Y = Game1.GetRandom(0.25f, 1f) * num;
-				vector2.Normalize();
-				GameEffect.EmitParticle(Game1.GetRandomInt(20, 30), pos + vector2 * 0.5f, vector, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(32f, 128f), 16f, false);
+				spd = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * speed;
+				dir = spd;
+				spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+				dir.Normalize();
+				GameEffect.EmitParticle(Game1.GetRandomInt(20, 30), pos + dir * 0.5f, spd, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(32f, 128f), 16f, false);
 			}
 			GameSound.Play("water", pos);
 		}
 
 		public static void BigSplash(Vector3 pos)
 		{
-			float num = 1.5f;
+			float speed = 1.5f;
 			for (int i = 0; i < 512; i++)
 			{
 				Matrix matrix = Matrix.CreateRotationY(Game1.GetRandom(0f, GameMath.PI * 2f));
-				Vector3 vector = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * num;
-				Vector3 vector2 = vector;
-				vector.Y = Game1.GetRandom(0.25f, 1f) * num;
-				vector2.Normalize();
-				Map.EmitSplash(Game1.GetRandomInt(40, 60), pos + vector2 * 5f, vector, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(512f, 1024f), 64f);
+				Vector3 spd = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * speed;
+				Vector3 dir = spd;
+				spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+				dir.Normalize();
+				Map.EmitSplash(Game1.GetRandomInt(40, 60), pos + dir * 5f, spd, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(512f, 1024f), 64f);
 				matrix = Matrix.CreateRotationY(Game1.GetRandom(0f, GameMath.PI * 2f));
-				vector = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * num;
-				vector2 = vector;
-				vector.Y = Game1.GetRandom(0.25f, 1f) * num;
-				vector2.Normalize();
-				GameEffect.EmitParticle(Game1.GetRandomInt(40, 60), pos + vector2 * 5f, vector, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(128f, 256f), 32f, false);
+				spd = matrix.Forward * Game1.GetRandom(0.25f, 0.75f) * speed;
+				dir = spd;
+				spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+				dir.Normalize();
+				GameEffect.EmitParticle(Game1.GetRandomInt(40, 60), pos + dir * 5f, spd, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(128f, 256f), 32f, false);
 			}
 			GameSound.Play("water", pos);
 			GameSound.Play("water", pos);
@@ -726,27 +726,27 @@ namespace XboxMechShooter
 			{
 				return;
 			}
-			Vector3 vector = pos - oldpos;
-			vector.Y = 0f;
-			int num = 32;
-			float num2 = 0.6f;
-			Matrix m = Matrix.CreateWorld(new Vector3(0f, 0f, 0f), vector, new Vector3(0f, 1f, 0f));
-			for (int i = 0; i < num; i++)
+			Vector3 move = pos - oldpos;
+			move.Y = 0f;
+			int count = 32;
+			float speed = 0.6f;
+			Matrix m = Matrix.CreateWorld(new Vector3(0f, 0f, 0f), move, new Vector3(0f, 1f, 0f));
+			for (int i = 0; i < count; i++)
 			{
 				Matrix matrix = Matrix.CreateRotationY(Game1.GetRandom(-1.5f, 1.5f));
 				matrix *= m;
-				Vector3 vector2 = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * num2;
-				Vector3 vector3 = vector2;
-				vector2.Y = Game1.GetRandom(0.25f, 1f) * num2;
-				vector3.Normalize();
-				Map.EmitSplash(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * vector3 * radius / 20f, vector2, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(512f, 1024f), 128f);
+				Vector3 spd = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * speed;
+				Vector3 dir = spd;
+				spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+				dir.Normalize();
+				Map.EmitSplash(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * dir * radius / 20f, spd, new Vector3(0f, -0.05f, 0f), Game1.GetRandom(512f, 1024f), 128f);
 				matrix = Matrix.CreateRotationY(Game1.GetRandom(-1.5f, 1.5f));
 				matrix *= m;
-				vector2 = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * num2;
-				vector3 = vector2;
-				vector2.Y = Game1.GetRandom(0.25f, 1f) * num2;
-				vector3.Normalize();
-				GameEffect.EmitParticle(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * vector3 * radius / 20f, vector2, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(128f, 256f), 64f, false);
+				spd = matrix.Forward * Game1.GetRandom(0.5f, 1.5f) * speed;
+				dir = spd;
+				spd.Y = Game1.GetRandom(0.25f, 1f) * speed;
+				dir.Normalize();
+				GameEffect.EmitParticle(Game1.GetRandomInt(20, 30), pos + Game1.GetRandom(-0.25f, 1f) * dir * radius / 20f, spd, new Vector3(0f, -0.05f, 0f), new Vector3(2f, 2f, 2f), new Vector3(2f, 2f, 2f), Game1.GetRandom(128f, 256f), 64f, false);
 			}
 		}
 

@@ -317,10 +317,10 @@ public class Player{
     }
 
     if(m_ControlType == ControlType.Player){
-      Vector3 campos, camtag;
-      GetCameraPos(out campos, out camtag);
-      m_CamTag = (m_CamTag*0.5f) + (campos*0.5f);
-      m_CamPos = (m_CamPos*0.5f) + (camtag*0.5f);
+      Vector3 camtag, campos;
+      GetCameraPos(out camtag, out campos);
+      m_CamTag = (m_CamTag*0.5f) + (camtag*0.5f);
+      m_CamPos = (m_CamPos*0.5f) + (campos*0.5f);
       Vector3 vdir = m_CamTag-m_CamPos;
       Vector3 new_pos;
       if(Map.CheckWall(m_CamPos, 0.5f, out new_pos)){

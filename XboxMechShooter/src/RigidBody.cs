@@ -113,7 +113,7 @@ namespace XboxMechShooter
         // 更新
         public void Update()
         {
-            float fgf;
+            float height;
             int i, j;
             m_Bound = false;
             for (j = 0; j < m_Point.Length; j++)
@@ -121,10 +121,10 @@ namespace XboxMechShooter
                 m_Point[j].OldPos = m_Point[j].Pos;
                 m_Point[j].Pos += m_Point[j].Speed;
                 m_Point[j].Pos.Y -= Gravity;
-                fgf = Map.GetHeight(m_Point[j].Pos.X, m_Point[j].Pos.Z);
-                if (fgf > m_Point[j].Pos.Y - m_Radius)
+                height = Map.GetHeight(m_Point[j].Pos.X, m_Point[j].Pos.Z);
+                if (height > m_Point[j].Pos.Y - m_Radius)
                 {
-                    m_Point[j].Pos.Y = fgf + m_Radius;
+                    m_Point[j].Pos.Y = height + m_Radius;
                     Vector3 nrm = Map.GetNormal(m_Point[j].Pos.X, m_Point[j].Pos.Z);
                     float tmp = Vector3.Dot(m_Point[j].Speed, nrm);
                     if (tmp < 0.0f)
@@ -191,10 +191,10 @@ namespace XboxMechShooter
                     // 地形よりめり込んだら復元する
                     for (i = 0; i < m_Point.Length; i++)
                     {
-                        fgf = Map.GetHeight(m_Point[i].Pos.X, m_Point[i].Pos.Z);
-                        if (fgf > m_Point[i].Pos.Y - m_Radius)
+                        height = Map.GetHeight(m_Point[i].Pos.X, m_Point[i].Pos.Z);
+                        if (height > m_Point[i].Pos.Y - m_Radius)
                         {
-                            m_Point[i].Pos.Y = fgf + m_Radius;
+                            m_Point[i].Pos.Y = height + m_Radius;
                         }
                     }
                 }
