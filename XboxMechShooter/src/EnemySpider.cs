@@ -179,7 +179,7 @@ namespace XboxMechShooter
             
             CalcMatrix();
 
-            if ((int)(m_Mode) < (int)(Mode.Death))
+            if (m_Mode < Mode.Death)
             {
                 m_Target[0].m_Pos = m_Matrix.Translation + m_Matrix.Up * 3.0f;
             }
@@ -308,7 +308,7 @@ namespace XboxMechShooter
                 newpos = p;
                 judge  = true;
 
-                if ((Mode)(m_Mode) >= Mode.Death
+                if (m_Mode >= Mode.Death
                 && p.Y > topPos.Y)
                 {
                     Vector3 discharge = p - topPos;
@@ -585,7 +585,7 @@ namespace XboxMechShooter
                     Vector3 pos = rot.Translation + rot.Up * 5.0f + rot.Right * Game1.GetRandom(0.0f, 7.0f);
                     Vector3 spd = new Vector3();
                     spd.Y = -m_WaitHeight;
-                    spd += m_Matrix.Up * ((float)10.0f + (float)m_ModeTimer * 0.2f);
+                    spd += m_Matrix.Up * (10.0f + (float)m_ModeTimer * 0.2f);
                     spd.Normalize();
                     EmitParticleAttack(pos);
                     BulletManager.Fire(BulletManager.BulletType.BossAttack00, -1, pos, spd, 1.0f, -1);
@@ -602,7 +602,7 @@ namespace XboxMechShooter
                     Vector3 pos = rot.Translation + rot.Up * 5.0f + rot.Right * Game1.GetRandom(0.0f, 7.0f);
                     Vector3 spd = new Vector3();
                     spd.Y = -m_WaitHeight;
-                    spd += m_Matrix.Up * ((float)10.0f + (float)m_ModeTimer * 0.4f) + m_Matrix.Left * Game1.GetRandom(-5.0f, 5.0f) + m_Matrix.Backward * Game1.GetRandom(-5.0f, 5.0f);
+                    spd += m_Matrix.Up * (10.0f + (float)m_ModeTimer * 0.4f) + m_Matrix.Left * Game1.GetRandom(-5.0f, 5.0f) + m_Matrix.Backward * Game1.GetRandom(-5.0f, 5.0f);
                     spd.Normalize();
                     EmitParticleAttack(pos);
                     BulletManager.Fire(BulletManager.BulletType.BossAttack00, -1, pos, spd, 1.5f, -1);
@@ -743,11 +743,9 @@ namespace XboxMechShooter
                     m_FootTimer = 0.0f;
                     m_FootHeight = 0.0f;
 
-                    Vector3 pos;
                     Matrix matrix;
                     matrix = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
-                    pos = new Vector3(0.0f, 0.0f, 0.0f) + matrix.Forward * Game1.GetRandom(0.0f, 30.0f);
-                    m_WalkTarget = pos;
+                    m_WalkTarget = new Vector3(0.0f, 0.0f, 0.0f) + matrix.Forward * Game1.GetRandom(0.0f, 30.0f);
 
                 }
             }
@@ -771,10 +769,8 @@ namespace XboxMechShooter
             temp.Y = 0.0f;
             if (temp.Length() < 0.5f)
             {
-                Vector3 pos;
                 matrix = Matrix.CreateRotationY(Game1.GetRandom(0.0f, GameMath.PI * 2.0f));
-                pos = new Vector3(0.0f, 0.0f, 0.0f) + matrix.Forward * Game1.GetRandom(0.0f, 30.0f);
-                m_WalkTarget = pos;
+                m_WalkTarget = new Vector3(0.0f, 0.0f, 0.0f) + matrix.Forward * Game1.GetRandom(0.0f, 30.0f);
             }
 
             EmitParticleSecondCore();
@@ -1295,12 +1291,10 @@ namespace XboxMechShooter
 
         private void InitMonolith()
         {
-            bool exist;
             Matrix matrix;
             for (int i = 0; i < m_Monolith.Length; i++)
             {
-                exist = Map.GetMonolith(out matrix);
-                if (exist == true)
+                if (Map.GetMonolith(out matrix))
                 {
                     m_Monolith[i].m_Exist    = true;
                     m_Monolith[i].m_Mode     = 0;

@@ -236,8 +236,7 @@ namespace XboxMechShooter
 
 				Matrix mtx2 = Matrix.CreateWorld( new Vector3(0, 0, 0),
 					mtx.Right, mtx.Backward );
-				Vector3 campos = mtx.Translation + mtx.Backward * 5.0f;
-				mtx2.Translation = campos;
+				mtx2.Translation = mtx.Translation + mtx.Backward * 5.0f;
 
 				if ( GameMath.CheckLineVsCorn( pos0, pos1, mtx2, 5.0f, 1.0f, out hitpos ) )
 				{

@@ -192,8 +192,7 @@ namespace XboxMechShooter
             {
                 return;
             }
-            LocalNetworkGamer DefGamer = m_Session.LocalGamers[0];
-            DefGamer.IsReady = true;
+            m_Session.LocalGamers[0].IsReady = true;
         }
 
         // 全員準備がOKかを調べる

@@ -417,7 +417,7 @@ namespace XboxMechShooter
 				world.M42 = 0.1f;
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Map03, DrawSystem360.DrawSystem.ShaderPass.Water, world, (int)Game1.TextureID.Noise, 0, Map.m_Water.GetSurfaceTexture(), null, 100f, new Vector4(8f, Game1.GetRandom(0f, 1f), Game1.GetRandom(0f, 1f), 0.01f));
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.Wall2, DrawSystem360.DrawSystem.ShaderPass.GlareTexture, Matrix.Identity, 0, 0, null, null, 100f);
-				float pitch = (float)Math.Sin((double)(Map.m_MapTimer * 3f)) * 0.1f;
+				float pitch = (float)Math.Sin(Map.m_MapTimer * 3f) * 0.1f;
 				Matrix world2 = Matrix.CreateFromYawPitchRoll(Map.m_MapTimer, pitch, 0f);
 				DrawSystem360.DrawSystem.DrawModel((int)Game1.ModelID.SkyDome, DrawSystem360.DrawSystem.ShaderPass.SimpleTexture, world2, (int)Game1.TextureID.Sky03, 0, null, null, 100f, new Vector4(1.2f, 0.75f, 1f, 0f));
 				break;
@@ -575,8 +575,7 @@ namespace XboxMechShooter
 				if (cross.Y >= 0f)
 				{
 					float along = Vector3.Dot(rel, Map.m_WallVec[i]);
-					Vector3 vector2 = corner + Map.m_WallVec[i] * along;
-					newpos = vector2;
+					newpos = corner + Map.m_WallVec[i] * along;
 					newpos.Y = pos.Y;
 					result = true;
 					break;

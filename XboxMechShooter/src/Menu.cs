@@ -295,13 +295,10 @@ namespace XboxMechShooter
 				{
 					container = m_SelectedDevice.OpenContainer( "MechGladiator" );
 					string filename = Path.Combine( container.Path, "game.sav" );
-					GameDataSt data;
-					data			= new GameDataSt();
-					data			= m_GameData;
 
 					stream				= File.Open( filename, FileMode.Create );
 					XmlSerializer xmlSerializer = new XmlSerializer( typeof( GameDataSt ) );
-					xmlSerializer.Serialize( stream, data );
+					xmlSerializer.Serialize( stream, m_GameData );
 					stream.Close();
 					container.Dispose();
 				}

@@ -407,7 +407,7 @@ public class Player{
     float v3 = 1.0f+m_PowerUpValue*9.0f;
 
     if((m_NoDamageTimer&1) == 0){
-      float flash = (float)(m_DamageFlash)/(float)(20);
+      float flash = (float)(m_DamageFlash)/20.0f;
       
       DrawSystem.DrawModel((int)Game1.ModelID.Robo00, DrawSystem.ShaderPass.Motion, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.6f, v2, v3, flash), m_Posture.GetMatrixList());
       DrawSystem.DrawModel((int)Game1.ModelID.Robo00, DrawSystem.ShaderPass.MotionShadow, matrix, (int)Map.GetEnvTexID(), m_TextureID, null, null, -1.0f, new Vector4(1.0f, 1.0f, 1.0f, 0.0f), m_Posture.GetMatrixList());
