@@ -62,8 +62,7 @@ namespace DrawSystem360
             Matrix m = Matrix.CreateFromYawPitchRoll(Yaw, Pitch, 0);
             Position += m.Forward * padState.ThumbSticks.Left.Y * moveSpeed;
             Position -= m.Left * padState.ThumbSticks.Left.X * moveSpeed;
-            GamePadDPad dpad = padState.DPad;
-            if (dpad.Up == ButtonState.Pressed)
+            if (padState.DPad.Up == ButtonState.Pressed)
             {
                 Position += m.Up * moveSpeed;
             }

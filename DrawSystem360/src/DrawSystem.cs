@@ -712,8 +712,7 @@ namespace DrawSystem360
 			graphics.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, new Vector4(0.0f, 0.5f, 0.5f, 0.0f), 1.0f, 0);
 			m_ViewProj = cam.View * cam.Projection;
 			m_Effect.Parameters["matViewProj"].SetValue(m_ViewProj);
-			Matrix sm = Matrix.Invert(cam.View);
-			m_Effect.Parameters["matInvViewProj"].SetValue(sm);
+			m_Effect.Parameters["matInvViewProj"].SetValue(Matrix.Invert(cam.View));
 			m_ViewVector = cam.Target - cam.Position;
 			m_ViewVector.Normalize();
 			RenderPass((int)ShaderPass.MColor, graphics);
